@@ -1,0 +1,14 @@
+namespace DSClientData
+{
+	[System.Serializable]
+	public class DungeonTicketInfo
+	{
+		public int current;
+
+		public System.DateTime nextChargeTime;
+
+		public DungeonTicketInfo()
+		{
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace DSClientData
+{
+	[System.Serializable]
+	public class FeverInfo
+	{
+		public System.DateTime expiredTime;
+
+		public FeverInfo()
+		{
+		}
+	}
+}

@@ -1,0 +1,18 @@
+namespace DSClientData
+{
+	[System.Serializable]
+	public class ItemStoreInfo
+	{
+		public int storeId;
+
+		public System.Collections.Generic.List<StoreProductInfo> products;
+
+		public System.Collections.Generic.List<StoreSummonInfo> summonProducts;
+
+		public ItemStoreInfo()
+		{
+			this.products = new System.Collections.Generic.List<StoreProductInfo>();
+			this.summonProducts = new System.Collections.Generic.List<StoreSummonInfo>();
+		}
+	}
+}

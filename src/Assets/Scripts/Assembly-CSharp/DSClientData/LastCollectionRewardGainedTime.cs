@@ -1,0 +1,14 @@
+namespace DSClientData
+{
+	[System.Serializable]
+	public class LastCollectionRewardGainedTime
+	{
+		public System.DateTime pet;
+
+		public System.DateTime treasure;
+
+		public LastCollectionRewardGainedTime()
+		{
+		}
+	}
+}

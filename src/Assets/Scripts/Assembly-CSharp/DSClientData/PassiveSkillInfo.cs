@@ -1,0 +1,14 @@
+namespace DSClientData
+{
+	[System.Serializable]
+	public class PassiveSkillInfo
+	{
+		public int id;
+
+		public int level;
+
+		public PassiveSkillInfo()
+		{
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace DSClientData
+{
+	[System.Serializable]
+	public class PetCollectionInfo
+	{
+		public int dataId;
+
+		public PetCollectionInfo()
+		{
+		}
+	}
+}

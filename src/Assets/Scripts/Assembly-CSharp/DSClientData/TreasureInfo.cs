@@ -1,0 +1,14 @@
+namespace DSClientData
+{
+	[System.Serializable]
+	public class TreasureInfo
+	{
+		public int dataId;
+
+		public int passiveLevel;
+
+		public TreasureInfo()
+		{
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[RequireComponent(typeof(UnityEngine.UI.Button))]
+public class AutoButton : MonoBehaviour
+{
+    
+}

@@ -1,0 +1,8 @@
+using System;
+
+
+
+public class PopupViewDelegate
+{
+    public Action<int> ButtonClicked;
+}

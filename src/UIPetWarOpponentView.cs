@@ -2,8 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using DSClientData;
-using DRABEROProtocol;
-using DRABEROUnity;
+using SPASProtocol;
 using PelbeLor.Library;
 
 public class UIPetWarOpponentView : MonoBehaviour
@@ -141,7 +140,7 @@ public class UIPetWarOpponentView : MonoBehaviour
         TMonoSingleton<SoundManager>.Instance.PlaySFX(DSAudioClipBox.GetAudioClip(AudioClipType.bt_activeSkill));
         TMonoSingleton<UIManager>.Instance.PopupController.DisplayRankingRewardDetailPopup(
             TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_title_rank_dayrewardget"),
-            TMonoSingleton<LogicDataManager>.Instance.ContentsRankDataStorage.ContentsRankDataDict[(int)ContentsCategoryType.PetWar]);
+            TMonoSingleton<LogicDataManager>.Instance.ContentsRankDataStorage.ContentsRankDataDict[(int)ContentsType.kPetWar]);
     }
 
     public void OnClickRankingButton()

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DRABEROUnity;
 using PelbeLor.Library;
 
 public class UIPlayMonsterAttackView : MonoBehaviour

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using DRABEROUnity;
+using SPASUnity;
 using PelbeLor.Library;
 
 public class UIPlayPetWarView : MonoBehaviour
@@ -47,7 +47,7 @@ public class UIPlayPetWarView : MonoBehaviour
         }
 
 
-        m_textUserNickname.text = DRABEROUnity.Library.TMonoSingleton<DRABEROUnityManager>.Instance.Nickname;
+        m_textUserNickname.text = PelbeLor.Library.TMonoSingleton<SPASUnityManager>.Instance.Nickname;
         m_textOpponentNickname.text = string.Empty;
 
         var currentDungeon = TMonoSingleton<DungeonManager>.Instance.GetCurrentDungeon() as DungeonPet;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Spine.Unity;
 using System;
 using System.Linq;
 using PelbeLor.Library;
@@ -113,7 +112,7 @@ public class UITutorialPopup : UIPopupBase
     /// </summary>
     public void CancelButtonClicked()
     {
-        buttonClickEvent((int)PopupButtonType.CANCEL_BUTTON_INDEX, true);
+        buttonClickEvent((int)ButtonType.kCancel, true);
     }
 
     /// <summary>
@@ -135,7 +134,7 @@ public class UITutorialPopup : UIPopupBase
             Time.timeScale = ClientTimeManager.Instance.TimeScale;
             ClientTimeManager.Instance.UpdateFrameTarget();
 
-            buttonClickEvent((int)PopupButtonType.OKAY_BUTTON_INDEX, true);
+            buttonClickEvent((int)ButtonType.kOk, true);
             showRewardPopup();
             OpenUI((TutorialManager.UIViewType)m_tutorials[m_currentIndex].move_ui);
         }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Spine.Unity;
 using System;
 using PelbeLor.Library;
 
@@ -149,7 +148,7 @@ public class UIUserInformationPopup : UIPopupBase
     public void DrawPopup()
     {
         //nickname
-        m_textNickname.text = SPASUnity.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.Nickname;
+        m_textNickname.text = PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.Nickname;
 
         //캐릭터
         setCharacterInformation();
@@ -493,7 +492,7 @@ public class UIUserInformationPopup : UIPopupBase
     public void CancelButtonClicked()
     {
         TMonoSingleton<SoundManager>.Instance.PlaySFX(DSAudioClipBox.GetAudioClip(AudioClipType.bt_navigation));
-        buttonClickEvent((int)PopupButtonType.CANCEL_BUTTON_INDEX, true);
+        buttonClickEvent((int)ButtonType.kCancel, true);
     }
 
     /// <summary>
@@ -501,7 +500,7 @@ public class UIUserInformationPopup : UIPopupBase
     /// </summary>
     public void OkayButtonClicked()
     {
-        buttonClickEvent((int)PopupButtonType.OKAY_BUTTON_INDEX, true);
+        buttonClickEvent((int)ButtonType.kOk, true);
     }
 
     public void OnClickChangeButton()

@@ -7,6 +7,7 @@ public class PlayerFactory {
 		{ PlayerType.kUser, createUserPlayer },
 		{ PlayerType.kNormalDungeonEnemy, createMonsterPlayer },
 		{ PlayerType.kBossDungeonEnemy, createMonsterPlayer },
+		{ PlayerType.kGoldDungeonEnemy, createMonsterPlayer },
 		{ PlayerType.kPet, createPetPlayer }
 	};
 

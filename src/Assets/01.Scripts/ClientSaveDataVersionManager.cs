@@ -24,56 +24,6 @@ public class ClientDataPacket
     public string data;
 }
 /// <summary>
-/// 실제 데이터
-/// </summary>
-[Serializable]
-public class ClientData
-{
-    public bool useragreeterms;
-    public int currentCharacter;
-    public long currentNormalDungeonLevel;
-    public long lastNormalDungeonLevel;
-    public string gold;
-    public string crystal;
-    public string goldenKey;
-    public string soulStone;
-    public string hammer;
-    public string sword;
-    public string bow;
-    public string wand;
-    public int reviveTicket;
-    public int ADSkipTicket;
-    public int reincarnationCount;
-    public int petInventorySlotPurchasedCount;
-    public int treasureInventorySlotPurchasedCount;
-    public DSClientData.PlayerPartyData partyData;
-    public DSClientData.PetInfoList petInfoList;
-    public ulong lastPetInstanceId;
-    public ulong lastHeroInstanceId;
-    public DSClientData.CharacterInfoList characterInfoList;
-    public DSClientData.TreasureInfoList treasureInfoList;
-    public DateTime lastCollectionRewardGainedTime;
-    public DSClientData.DailyMissionInfoList dailyMissionInfoList;
-    public DateTime lastRunTime;
-    public DSClientData.PetStoreInfo petStoreInfo;
-    public DSClientData.TreasureStoreInfo treasureStoreInfo;
-    public DSClientData.NormalStoreInfo normalStoreInfo;
-    public DSClientData.ItemStoreInfo itemStoreInfo;
-    public DSClientData.BuffStoreInfo buffStoreInfo;
-    public DSClientData.CrystalStoreInfo crystalStoreInfo;
-    public DSClientData.PackageStoreInfo packageStoreInfo;
-    public DSClientData.RewardPassiveInfoList rewardPassiveInfoList;
-    public DSClientData.PostInfoList postInfoList;
-    public DSClientData.AttendanceInfoList attendanceInfoList;
-    public DSClientData.DailyPackageContentList dailyPackageContentList;
-    public Dictionary<DungeonType, int> specialDungeonclearStage;
-    public Dictionary<DungeonType, DSClientData.DungeonTicketInfo> dungeonTicketInfo;
-    public List<int> clearTutorialIds;
-    public Dictionary<MissionGoalType, string> missionCount;
-    public List<int> receiveRewardAchievementIds;
-    public List<int> forceEnableCharacterPassiveIds;
-}
-/// <summary>
 /// 1차 실제 데이터
 /// </summary>
 [Serializable]
@@ -88,7 +38,7 @@ public class ClientData1 : ClientData
 [Serializable]
 public class ClientData2 : ClientData
 {
-    public DSClientData.StageRankingRewardInfoList rankingRewardInfoList;
+    public DSClientData.RankingRewardInfoList rankingRewardInfoList;
     
 }
 
@@ -1437,7 +1387,7 @@ public class ClientSaveDataVersionManager
                 goldRewardPost.expiredTime = DateTime.MaxValue;
 
                 DSClientData.PostRewardInfo goldRewardPostInfo = new DSClientData.PostRewardInfo();
-                goldRewardPostInfo.costType = (int)Protocol.Const.CostType.kGoldenPiece;
+                goldRewardPostInfo.costType = (int)CostType.kGoldenKey;
                 goldRewardPostInfo.amount = Double.Parse(seasonSecretCoin.ToString());
                 goldRewardPostInfo.id = 0;
                 goldRewardPost.rewardInfo = goldRewardPostInfo;
@@ -1455,7 +1405,7 @@ public class ClientSaveDataVersionManager
                 crystalRewardPost.expiredTime = DateTime.MaxValue;
 
                 DSClientData.PostRewardInfo crystalRewardPostInfo = new DSClientData.PostRewardInfo();
-                crystalRewardPostInfo.costType = (int)Protocol.Const.CostType.kCrystal;
+                crystalRewardPostInfo.costType = (int)CostType.kCrystal;
                 crystalRewardPostInfo.amount = seasonCrystal;
                 crystalRewardPostInfo.id = 0;
                 crystalRewardPost.rewardInfo = crystalRewardPostInfo;
@@ -1474,7 +1424,7 @@ public class ClientSaveDataVersionManager
                 goldRewardPost.expiredTime = DateTime.MaxValue;
 
                 DSClientData.PostRewardInfo goldRewardPostInfo = new DSClientData.PostRewardInfo();
-                goldRewardPostInfo.costType = (int)Protocol.Const.CostType.kGoldenPiece;
+                goldRewardPostInfo.costType = (int)CostType.kGoldenKey;
                 goldRewardPostInfo.amount = Double.Parse(seasonGoldenKey.ToString());
                 goldRewardPostInfo.id = 0;
                 goldRewardPost.rewardInfo = goldRewardPostInfo;

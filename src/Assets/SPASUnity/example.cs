@@ -1,6 +1,6 @@
 using SPASProtocol;
 using SPASUnity;
-using SPASUnity.Library;
+using PelbeLor.Library;
 using SPASUnity.Networks;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ using IgaworksUnityAOS;
 
 public class SPASIgaworksSupport {
 
-	public static void AdBrixPurchase(string orderId, string productId, string productName, double price, int quantity, string currencyString, string category) {
+	public static void AdBrixPurchase(string orderId, string productId, string productName, double price, int quantity, string currencyString, string category = null) {
 		IgaworksUnityPluginAOS.Adbrix.purchase (orderId, productId, productName, price, quantity, IgaworksUnityPluginAOS.Adbrix.Currency.KR_KRW, category);
 	}
 

@@ -137,7 +137,7 @@ public class TutorialManager : PelbeLor.Library.TMonoSingleton<TutorialManager>
 		for(int i=0;i<dataList.Count;i++)
 		{
 			TutorialData tutorialData = dataList[i];
-			if(tutorialData.reward_type != EnumData.RewardType.kNone)
+			if(tutorialData.reward_type != (int)CostType.kNone)
 			{
 				RandomTableTargetData rewardData = new RandomTableTargetData();
                 rewardData.target = tutorialData.reward_type;

@@ -441,7 +441,7 @@ public class UserPassive : IPassiveOwner
                     passive.AddConditionCount(System.Double.Parse(count.ToString()));
                 }
                 break;
-            case PassiveConditionType.kInvalid:
+            case PassiveConditionType.kNone:
                 {
                     passive.AddConditionCount(0);
                 }

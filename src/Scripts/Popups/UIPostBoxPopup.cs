@@ -22,7 +22,7 @@ public class UIPostBoxPopup : UIPopupBase
 
     public override UIPopupType GetPopupType()
     {
-        return UIPopupType.kMission;
+        return UIPopupType.kPostBox;
     }
 
     public override void EnablePopup()

@@ -200,7 +200,7 @@ public class UserPet
             passives[i].AddConditionCount(count);
         }
 
-        passives = TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives((PassiveConditionType)(PassiveConditionType.kPetCollectionCount_Symbol_HP + symbol));
+        passives = TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives((PassiveConditionType)(PassiveConditionType.kPetCollectionCount_Infinite_All + symbol));
 
         count = (Double)pets.FindAll(x => x.data.symbol == symbol).Count;
 
@@ -210,7 +210,7 @@ public class UserPet
         }
 
         Int32 addValue = 10 * (grade - 1);
-        PassiveConditionType conditionType = (PassiveConditionType)(PassiveConditionType.kPetCollectionCount_Infinite_HP + addValue);
+        PassiveConditionType conditionType = (PassiveConditionType)(PassiveConditionType.kPetCollectionCount_Infinite_Grade1_All + addValue);
         passives = TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives(conditionType);
 
         count = (Double)pets.FindAll(x => x.grade == grade).Count;
@@ -221,7 +221,7 @@ public class UserPet
         }
 
         addValue += symbol;
-        conditionType = (PassiveConditionType)(PassiveConditionType.kPetCollectionCount_Infinite_HP + addValue);
+        conditionType = (PassiveConditionType)(PassiveConditionType.kPetCollectionCount_Infinite_Grade1_All + addValue);
         passives = TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives(conditionType);
 
         count = (Double)pets.FindAll(x => x.grade == grade && x.data.symbol == symbol).Count;

@@ -1,4 +1,3 @@
-using LitJson;
 using PelbeLor.Library;
 using System.Collections.Generic;
 using UnityEngine;

@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 using PelbeLor.Library;
 using System.Security.Cryptography;
 using UnityEngine.Rendering;
-using SPAS = SPASUnity.Library.TMonoSingleton<SPASUnity.SPASUnityManager>;
+using SPAS = PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>;
 using SSL = PelbeLor.Library.TMonoSingleton<LogicDataManager>;
 using SSU = PelbeLor.Library.TMonoSingleton<UserManager>;
 

@@ -198,9 +198,9 @@ public class UIDungeonDetail : MonoBehaviour {
         double cost = getTicketPurchaseCost(m_dungeonType);
         PopupViewDelegate allButtonListener = new PopupViewDelegate();
         allButtonListener.ButtonClicked += delegate (int index) {
-            switch ((PopupButtonType)index)
+            switch ((ButtonType)index)
             {
-                case PopupButtonType.kRightButton:
+                case ButtonType.kOk:
                     {
                         if (TMonoSingleton<UserManager>.Instance.IsEnoughCost(costType, cost))
                         {

@@ -83,7 +83,7 @@ public class CharacterSkillProcessor : IStateProcessor {
 			damage = BigInteger.DoubleMultiplication(damage,m_parent.currentActiveSkill.option);
 		}
 
-		if (target.GetSymbol() != Symbol.kNone) {
+		if (target.GetSymbol() != (int)SymbolType.kNone) {
 			BigInteger symbolOption = m_parent.Stat.GetCurrentStat(CommonLogic.GetSymbolStat(target.GetSymbol()));
 			damage = BigInteger.DoubleMultiplication(damage * symbolOption,0.01);
 		}

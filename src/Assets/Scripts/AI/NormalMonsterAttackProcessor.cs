@@ -181,7 +181,7 @@ public class NormalMonsterAttackProcessor : IStateProcessor {
 		} else {
 			BigInteger damage = BigInteger.DoubleMultiplication(m_parent.Stat.GetCurrentStat (CreatureStatType.Attack), m_currentDungeon.enemyAttackBuff);
 
-			if (target.GetSymbol() != Symbol.kNone) {
+			if (target.GetSymbol() != (int)SymbolType.kNone) {
 				BigInteger symbolOption = m_parent.Stat.GetCurrentStat(CommonLogic.GetSymbolStat(target.GetSymbol()));
 				damage = BigInteger.DoubleMultiplication(damage * symbolOption,0.01);
 			}

@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using PelbeLor.Library;
 using UnityEngine;
 

@@ -213,7 +213,7 @@ public class PetCreature : Creature
 
     private void startPassiveEvent(Passive passive)
     {
-        if (passive.conditionType != default(PassiveActiveType))
+        if (passive.conditionType != default(PassiveConditionType))
         {
             var effect = TMonoSingleton<EffectManager>.Instance.GetEffect(EffectType.ActivBuff_effect);
 
@@ -250,7 +250,7 @@ public class PetCreature : Creature
     /// <summary>
     /// 펫 스탯 재초기화. (레벨 업 등 지속적인 스탯 변경이 발생했을 때 재설정)
     /// </summary>
-    public void ResetStats(bool isDie)
+    public void ResetStats(bool isDie = false)
     {
         m_symbol = Pet.data.symbol;
 

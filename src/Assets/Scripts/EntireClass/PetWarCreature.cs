@@ -7,18 +7,11 @@ using PelbeLor.Library;
 /// </summary>
 public class PetWarCreature : PetCreature
 {
-    private DungeonType m_currentDungeonType;
-
     /// <summary>
     /// 펫 전투 오브젝트 Creature 클래스.
     /// </summary>
     public PetWarCreature(PetRenderer renderer, CreatureInfo info) : base(renderer, info)
     {
-    }
-
-    public void SetDungeonType(DungeonType type)
-    {
-        m_currentDungeonType = type;
     }
 
     /// <summary>

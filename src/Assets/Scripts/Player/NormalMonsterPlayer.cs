@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DSDefine;
 using PelbeLor.Library;
 
 public class NormalMonsterPlayer : Player

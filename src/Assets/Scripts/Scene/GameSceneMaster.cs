@@ -4,12 +4,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Linq;
-using DSData;
 using DSClientData;
 using PelbeLor.Library;
 using SPASUnity;
 using UnityEngine.Purchasing;
 using SPASProtocol;
+using PostInfo = DSClientData.PostInfo;
 using Fabric.Crashlytics;
 
 /// <summary> 게임 씬에서 실행되는 클래스. </summary>

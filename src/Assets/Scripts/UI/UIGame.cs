@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SocialPlatforms;
 using PelbeLor.Library ;
-using Stores;
 
 public class UIGame : UIBase
 {
@@ -427,7 +426,7 @@ public class UIGame : UIBase
     // 이펙트 - 중립 데미지 이펙트. / 크리티컬 데미지 이펙트.
     private GameObject CreateDamageEffect()
     {
-        Animator damageEffect = InstantiationHelper.Instantiate<Animator>(GetDamageEffectPrefab());
+        Animator damageEffect = InstantiationHelper.Instantiate<Animator>(GetDamageEffectPrefab(), null);
         return damageEffect.gameObject;
     }
     private void ResetDamageEffect(GameObject damageEffectObject)
@@ -888,7 +887,7 @@ public class UIGame : UIBase
         for (int index = 0 ; index < rewardPassiveInfoList.Count ; ++index)
         {
             PassiveData passiveData = LogicDataManager.Instance.PassiveDataStorage.PassiveDataDict[rewardPassiveInfoList[index].passiveId];
-            if (passiveData.target_type == (int)PassiveTargetType.PromoteRewardGameSpeedUp && 
+            if (passiveData.target_type == (int)PassiveTargetType.kGameSpeed_Fix && 
                 rewardPassiveInfoList[index].expiredTime >= expiredTime)
             {
                 expiredTime = rewardPassiveInfoList[index].expiredTime;
@@ -1165,7 +1164,7 @@ public class UIGame : UIBase
     {
         UIIndicator.Display(true, true);
 
-        if (SPASUnity.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.IsEnableService())
+        if (PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.IsEnableService())
         {
             bool receiveServerResponse = false;
 
@@ -1185,7 +1184,7 @@ public class UIGame : UIBase
         }
         else
         {
-            SPASUnity.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.StartService();
+            PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.StartService();
             yield return new WaitForSeconds(1);
             UIIndicator.Display(false, true);
             StartCoroutine(checkNewPostAndOpen());

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DSDefine;
 using PelbeLor.Library;
 
 public class Hero : IPassiveOwner

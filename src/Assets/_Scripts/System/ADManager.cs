@@ -137,8 +137,8 @@ public class ADManager : TMonoSingleton<ADManager>
             PlayResultAction();
         };
 
-        UIManager.Instance.PopupController.DisplayAlertPopup(LogicDataManager.Instance.StringBagStorage.GetString(StringType.popup_title_ads_end),
-            LogicDataManager.Instance.StringBagStorage.GetString(StringType.popup_desc_ads_end), delegateData, false, false);
+        UIManager.Instance.PopupController.DisplayAlertPopup(LogicDataManager.Instance.StringBagStorage.GetString("popup_title_ads_end"),
+            LogicDataManager.Instance.StringBagStorage.GetString("popup_desc_ads_end"), delegateData, false, false);
     }
 
     void PlayResultAction()

@@ -217,7 +217,7 @@ public class UIPetDetailView : MonoBehaviour
         List<Passive> passives = new List<Passive>();
         passives.AddRange(TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives(PassiveTargetType.kUserCreatureAttackPower));
         passives.AddRange(TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives(PassiveTargetType.kPetAttack_AllType));
-        passives.AddRange(TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives(PassiveTargetType.kPetAttack_Nature + pet.data.symbol - 1 ));
+        passives.AddRange(TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives(PassiveTargetType.kPetAttack_Hammer + pet.data.symbol - 1 ));
 
         for (int i = 0; i < passives.Count; ++i)
         {
@@ -313,7 +313,7 @@ public class UIPetDetailView : MonoBehaviour
         List<Passive> passives = new List<Passive>();
         passives.AddRange(TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives(PassiveTargetType.kUserCreatureHealth));
         passives.AddRange(TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives(PassiveTargetType.kPetHealth_AllType));
-        passives.AddRange(TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives(PassiveTargetType.kPetHealth_Nature + pet.data.symbol - 1 ));
+        passives.AddRange(TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives(PassiveTargetType.kPetHealth_Hammer + pet.data.symbol - 1 ));
 
         for (int i = 0; i < passives.Count; ++i)
         {

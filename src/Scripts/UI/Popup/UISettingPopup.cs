@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using PelbeLor.Library.Util;
 using SPASUnity;
-using SPASALib.Util;
 using DSClientData;
 using SPASProtocol;
 using Facebook.Unity;
@@ -141,14 +139,14 @@ public class UISettingPopup : UIPopupBase
     {
         SoundManager.Instance.PlaySFX(DSAudioClipBox.GetAudioClip(AudioClipType.bt_activeSkill));
 
-        UIIndicator.Display();
+        UIIndicator.Display(true);
         string clientDataPacketString = ClientSaveDataVersionManager.GenerateClientDataPacket();
         SPASUnityManager.Instance.UserDataGenerateMoveKey(clientDataPacketString, (key) =>
         {
             PlayerPrefsSerializer.SetString(dataSavingFlagKey, key);
             
-            Core.Logic.Dungeon.DungeonManager.Instance.GetCurrentDungeon().ChangeState(Core.Logic.Dungeon.DungeonState.kStop);
-            Core.Logic.Dungeon.DungeonManager.Instance.GetCurrentDungeon().Dispose();
+            DungeonManager.Instance.GetCurrentDungeon().ChangeState(DungeonState.kStop);
+            DungeonManager.Instance.GetCurrentDungeon().Dispose();
             
                 StartCoroutine("moveChangeDataScene");
         }, (error) =>
@@ -167,7 +165,7 @@ public class UISettingPopup : UIPopupBase
         {
             if (index == 1)
             {
-                UIIndicator.Display();
+                UIIndicator.Display(true);
                 string clientDataPacketString = ClientSaveDataVersionManager.GenerateClientDataPacket();
                 SPASUnityManager.Instance.UserDataSave(clientDataPacketString, () =>
                 {

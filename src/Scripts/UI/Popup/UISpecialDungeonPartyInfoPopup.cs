@@ -1,9 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using PelbeLor.Library.Util;
-using Core.Logic;
-using Core.Logic.Battle;
-using Core.Logic.Dungeon;
 using DSClientData;
 
 public class UISpecialDungeonPartyInfoPopup : UIPopupBase

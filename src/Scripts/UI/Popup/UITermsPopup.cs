@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using PelbeLor.Library.Enum;
-using PelbeLor.Library.Util;
 
 public class UITermsPopup : UIPopupBase
 {

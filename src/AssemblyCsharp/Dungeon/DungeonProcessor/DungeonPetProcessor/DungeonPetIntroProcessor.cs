@@ -34,7 +34,7 @@ public class DungeonPetIntroProcessor : IStateProcessor
 
         DungeonPet petDungeon = m_parent as DungeonPet;
 
-        gameui.PlayStartPetWarEffect(SPASUnity.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.Nickname, petDungeon.GetMatchData().decodedData.nickname, 
+        gameui.PlayStartPetWarEffect(PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.Nickname, petDungeon.GetMatchData().decodedData.nickname, 
             () => {
                 if(!petDungeon.IsFinished())
                 {

@@ -287,7 +287,7 @@ public class UIPetParty : MonoBehaviour
     private void updateUserRankingData(List<ulong> creatureIds, string key)
     {
         UserDefaultRankingTypeData info = new UserDefaultRankingTypeData();
-        info.nickname = SPASUnity.Library.TMonoSingleton<SPASUnityManager>.Instance.Nickname;
+        info.nickname = PelbeLor.Library.TMonoSingleton<SPASUnityManager>.Instance.Nickname;
         for (int i = 0; i < creatureIds.Count; i++)
         {
             if (i == 0)
@@ -311,7 +311,7 @@ public class UIPetParty : MonoBehaviour
     private void updatePetWarRankingData(List<ulong> creatureIds)
     {
         PetWarUserData userData = new PetWarUserData();
-        userData.nickname = SPASUnity.Library.TMonoSingleton<SPASUnityManager>.Instance.Nickname;
+        userData.nickname = PelbeLor.Library.TMonoSingleton<SPASUnityManager>.Instance.Nickname;
         for (int i = 0; i < creatureIds.Count; i++)
         {
             if (i == 0)

@@ -357,7 +357,7 @@ public class UITreasureStore : MonoBehaviour
             treasureInfo.passiveLevel = 1;
 
             var treasure = new Treasure(treasureInfo);
-            TMonoSingleton<UserManager>.Instance.userTreasure.AddTreasure(treasure, saveData: true);
+            TMonoSingleton<UserManager>.Instance.userTreasure.AddTreasure(treasure, checkCollection: true);
             treasure.SaveTreasureData();
 
             TMonoSingleton<UserManager>.Instance.AddCost(costType, -cost);
@@ -379,7 +379,7 @@ public class UITreasureStore : MonoBehaviour
             ClientSaveData.SaveTreasureStoreInfo(m_treasureStoreInfo);
 
             // 튜토리얼 오픈 조건 체크.
-            TMonoSingleton<TutorialManager>.Instance.CheckTutorialOpenCount(TutorialManager.TutorialOpenCondition.kPurchaseFirstTreasure);
+            TMonoSingleton<TutorialManager>.Instance.CheckTutorialOpenCount(TutorialManager.TutorialOpenCondition.kPurchaseFirstTreasure, 1);
 
             RefreshScrollView();
         }

@@ -50,7 +50,7 @@ public class UserGameDefaultSetting : MonoBehaviour
 
     IEnumerator checkNicknameSetting()
     {
-        bool settingDone = !String.IsNullOrEmpty(SPASUnity.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.Nickname);
+        bool settingDone = !String.IsNullOrEmpty(PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.Nickname);
 
         if (settingDone == false) // 닉네임 설정 필요
         {

@@ -27,6 +27,11 @@ public class TooltipText : MonoBehaviour
         return this.m_animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
     }
 
+    public T Find<T>(string name) where T : Component
+    {
+        return this.transform.Find(name).GetComponent<T>();
+    }
+
     public void AnimationDone()
     {
         this.m_text.text = string.Empty;

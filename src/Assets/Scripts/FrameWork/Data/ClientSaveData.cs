@@ -3,11 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using PelbeLor;
 using PelbeLor.Library;
-using PelbeLor.Designs;
-using PelbeLor.Components;
-using PelbeLor.Game;
-using PelbeLor.Platform;
-using PelbeLor.LightWeight;
 using UnityEngine;
 
 public class ClientSaveData {
@@ -39,7 +34,7 @@ public class ClientSaveData {
 		}
 		else
 		{
-			PlayerPartyData playerPartyData = new LightWeight.PlayerPartyData();
+			PlayerPartyData playerPartyData = new PlayerPartyData();
 
 			return playerPartyData;
 		}
@@ -67,7 +62,7 @@ public class ClientSaveData {
 		}
 		else
 		{
-			DSClientData.PetInfoList petInfoList = new LightWeight.DSClientData.PetInfoList();
+			DSClientData.PetInfoList petInfoList = new DSClientData.PetInfoList();
 
 			return petInfoList;
 		}
@@ -82,7 +77,7 @@ public class ClientSaveData {
 		}
 		else
 		{
-			DSClientData.PetGrowthInfoList petGrowthInfoList = new LightWeight.DSClientData.PetGrowthInfoList();
+			DSClientData.PetGrowthInfoList petGrowthInfoList = new DSClientData.PetGrowthInfoList();
 			SavePetGrowthInfoList (petGrowthInfoList);
 
 			return petGrowthInfoList;
@@ -263,7 +258,7 @@ public class ClientSaveData {
 		}
 		else
 		{
-			DSClientData.CharacterInfoList characterInfoList = new LightWeight.DSClientData.CharacterInfoList();
+			DSClientData.CharacterInfoList characterInfoList = new DSClientData.CharacterInfoList();
 
 			return characterInfoList;
 		}
@@ -357,7 +352,7 @@ public class ClientSaveData {
 		}
 		else
 		{
-			DSClientData.TreasureInfoList treasureInfoList = new LightWeight.DSClientData.TreasureInfoList();
+			DSClientData.TreasureInfoList treasureInfoList = new DSClientData.TreasureInfoList();
 
 			return treasureInfoList;
 		}
@@ -772,7 +767,7 @@ public class ClientSaveData {
 		}
 		else
 		{
-			dungeonTicketInfo = new LightWeight.DSClientData.DungeonTicketInfo();
+			dungeonTicketInfo = new DSClientData.DungeonTicketInfo();
 			dungeonTicketInfo.current = maxTicketCount;
 			dungeonTicketInfo.nextChargeTime = ClientTimeManager.Instance.UtcTime;
 
@@ -817,7 +812,7 @@ public class ClientSaveData {
 
 		if(time == null)
 		{
-			time = new LightWeight.DSClientData.LastCollectionRewardGainedTime();
+			time = new DSClientData.LastCollectionRewardGainedTime();
 			time.pet = ClientTimeManager.Instance.UtcTime.AddDays(-2);
 			time.treasure = ClientTimeManager.Instance.UtcTime.AddDays(-2);
 		}
@@ -1041,7 +1036,7 @@ public class ClientSaveData {
 		DSClientData.RewardPassiveInfoList infoList = PlayerPrefsSerializer.GetData<DSClientData.RewardPassiveInfoList>("rewardpassiveinfolist");
 
 		if(infoList == null) {
-			infoList = new LightWeight.DSClientData.RewardPassiveInfoList();
+			infoList = new DSClientData.RewardPassiveInfoList();
 		}
 
 		return infoList;
@@ -1062,7 +1057,7 @@ public class ClientSaveData {
 		DSClientData.PostInfoList postInfoList = PlayerPrefsSerializer.GetData<DSClientData.PostInfoList>("postinfolist");
 
 		if(postInfoList == null) {
-			return new LightWeight.DSClientData.PostInfoList();
+			return new DSClientData.PostInfoList();
 		}
 
 		return postInfoList;
@@ -1082,7 +1077,7 @@ public class ClientSaveData {
 	{
 		DSClientData.AttendanceInfoList attendanceInfoList = PlayerPrefsSerializer.GetData<DSClientData.AttendanceInfoList>("attendanceinfolist");
 		if(attendanceInfoList == null) {
-			return new LightWeight.DSClientData.AttendanceInfoList();
+			return new DSClientData.AttendanceInfoList();
 		}
 
 		return attendanceInfoList;
@@ -1111,7 +1106,7 @@ public class ClientSaveData {
 	{
 		DSClientData.DailyPackageContentList dailyPackageContentList = PlayerPrefsSerializer.GetData<DSClientData.DailyPackageContentList>("dailypackagecontentlist");
 		if(dailyPackageContentList == null) {
-			return new LightWeight.DSClientData.DailyPackageContentList();
+			return new DSClientData.DailyPackageContentList();
 		}
 
 
@@ -1171,11 +1166,11 @@ public class ClientSaveData {
 		return PlayerPrefsSerializer.GetData<DSClientData.RankingRewardInfoList>("stagerankingrewardinfolist");
 	}
 
-	public static LightWeight.DSClientData.PetWarTicketADCoolTime LoadPetWarTicketADDelayTime()
+	public static DSClientData.PetWarTicketADCoolTime LoadPetWarTicketADDelayTime()
 	{
 		DSClientData.PetWarTicketADCoolTime petWarTicketADCoolTime = PlayerPrefsSerializer.GetData<DSClientData.PetWarTicketADCoolTime> ("petwarticketaddelaytime");
 		if(petWarTicketADCoolTime == null) {
-			petWarTicketADCoolTime = new LightWeight.DSClientData.PetWarTicketADCoolTime ();
+			petWarTicketADCoolTime = new DSClientData.PetWarTicketADCoolTime ();
 		}
 
 		return petWarTicketADCoolTime;

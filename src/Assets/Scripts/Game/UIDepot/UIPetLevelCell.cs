@@ -219,7 +219,7 @@ public class UIPetLevelCell : MonoBehaviour {
         // '현재 펫'의 '적용된 심볼 타입'에 대한 패시브 효과를 포함
         // Symbol: { 혼돈, 파열, 신성 } 존재 / PassiveTargetType: { 502, 503, 504 } 존재 
         // enum PassiveTargetType 502 = PassiveTargetType.kPetAttack_Chaos 
-        totalAttackPassive.AddRange(TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives((PassiveTargetType)(PassiveTargetType.kPetAttack_Chaos + pet.data.symbol - 1)));
+        totalAttackPassive.AddRange(TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives((PassiveTargetType)(PassiveTargetType.kPetAttack_Hammer + pet.data.symbol - 1)));
         for (int i = 0 ; i < totalAttackPassive.Count; i++) // 포함된 패시브들 계산
         {
             if ( totalAttackPassive[i].InAction ) // 액션 조건을 충족하였는가
@@ -285,7 +285,7 @@ public class UIPetLevelCell : MonoBehaviour {
             // '현재 펫'의 '적용된 심볼 타입'에 대한 패시브 효과를 포함
             // Symbol: { 혼돈, 파열, 신성 } 존재 / PassiveTargetType: { 512, 513, 514 } 존재 
             // enum PassiveTargetType 512 = PassiveTargetType.kPetHealth_Chaos 
-            totalAttackPassive.AddRange(TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives((PassiveTargetType)(PassiveTargetType.kPetHealth_Chaos + pet.data.symbol - 1)));
+            totalAttackPassive.AddRange(TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives((PassiveTargetType)(PassiveTargetType.kPetHealth_Hammer + pet.data.symbol - 1)));
         for (int i = 0; i < totalAttackPassive.Count; i++) // 포함된 패시브들 계산
         {
             if (totalAttackPassive[i].InAction) // 액션 조건을 충족하였는가

@@ -1,4 +1,3 @@
-using GameDB;
 using SPASProtocol;
 using SPASUnity;
 using PelbeLor.Library;

@@ -1,4 +1,3 @@
-using DSDefine;
 
 public class ReincarnationPassiveOwner : IPassiveOwner
 {

@@ -1,11 +1,9 @@
-using GameDB;
 using CodeStage.AntiCheat.ObscuredTypes;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using AssetBundles;
 using PelbeLor.Library;
 
 public class StartSpecialDungeonEffect : MonoBehaviour

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
-using GameDB;
 using PelbeLor.Library;
-using DG.Tweening;
-using Spine.Unity;
-using AssetBundles;
 using SPASUnity;
 
 public class SpecialDungeonOutroProcessor : IStateProcessor

@@ -2,7 +2,6 @@ using PelbeLor.Library;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TbData;
 using UnityEngine;
 using UnityEngine.UI;
 

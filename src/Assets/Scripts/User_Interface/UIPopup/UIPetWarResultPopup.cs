@@ -1,5 +1,4 @@
 using PelbeLor.Library;
-using TbData;
 using UnityEngine;
 using UnityEngine.UI;
 

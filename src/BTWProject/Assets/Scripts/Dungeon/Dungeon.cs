@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-using CartoonFX;
 
 using PelbeLor.Library;
 using CodeStage.AntiCheat.ObscuredTypes;

@@ -122,7 +122,7 @@ public class DungeonPet : Dungeon, IPassiveOwner
             timer.Start(1.0, () =>
             {
                 playDungeonEnding(victory);
-            }, loop: false);
+            });
         }
     }
 
@@ -199,7 +199,7 @@ public class DungeonPet : Dungeon, IPassiveOwner
         {
             if (creatures[i].IsDie() == false)
             {
-                creatures[i].ChangeState(CreatureState.kIdle, sendSignal: false);
+                creatures[i].ChangeState(CreatureState.kIdle);
             }
         }
 
@@ -208,7 +208,7 @@ public class DungeonPet : Dungeon, IPassiveOwner
         {
             if (enemys[i].IsDie() == false)
             {
-                enemys[i].ChangeState(CreatureState.kIdle, sendSignal: false);
+                enemys[i].ChangeState(CreatureState.kIdle);
             }
         }
 

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using I2.Loc;
-using PelbeLor.Core.BackEnd;
 using PelbeLor.Library;
 using SPASProtocol;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using PelbeLor.Library;
 using System.Collections.Generic;
-using UnityStandardAssets.ImageEffects;
 using System.Linq;
 using System;
 using SPASUnity;
@@ -664,7 +663,7 @@ public class UserManager : TMonoSingleton<UserManager> {
     {
         bool creatureChanged = false;
 
-        List<ulong> previousParty = beforeDungeonType == DungeonType.kNone ? new List<ulong>() { 0ul, 0ul, 0ul, 0ul, 0ul } : playerPartyData.PartyMembers[beforeDungeonType].creatureIds;
+        List<ulong> previousParty = beforeDungeonType == DungeonType.kInvalid ? new List<ulong>() { 0ul, 0ul, 0ul, 0ul, 0ul } : playerPartyData.PartyMembers[beforeDungeonType].creatureIds;
 
         if (ids[0] != previousParty[0])
         {

@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using SanUtil;
 using Convert = System.Convert;
-using RCP.Model;
 
 [System.Serializable]
 public class AttendanceData

@@ -62,9 +62,9 @@ public class UIChangeData : UIBase
         };
             
         TMonoSingleton<UIManager>.Instance.PopupController.DisplayAlertPopup(
-            localizeName: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_title_quitgame"),
-            message: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_quitgame"),
-            _ButtonClickedAction: viewDelegate);
+            title: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_title_quitgame"),
+            body: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_quitgame"),
+            viewDelegate: viewDelegate);
 
         return true;
     }
@@ -86,18 +86,18 @@ public class UIChangeData : UIBase
         };
         
         TMonoSingleton<UIManager>.Instance.PopupController.DisplayAlertPopup(
-            localizeName: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_information"),
-            message: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("desc_movekey_warning"),
-            _ButtonClickedAction: viewDelegate);
+            title: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_information"),
+            body: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("desc_movekey_warning"),
+            viewDelegate: viewDelegate);
     }
 
     IEnumerator cancelRoutine(string key)
     {
         UIIndicator.Display(true);
 
-        if (SPASUnity.Library.TMonoSingleton<SPASUnityManager>.Instance.IsEnableService())
+        if (PelbeLor.Library.TMonoSingleton<SPASUnityManager>.Instance.IsEnableService())
         {
-            SPASUnity.Library.TMonoSingleton<SPASUnityManager>.Instance.UserDataLoadMoveKey(key,
+            PelbeLor.Library.TMonoSingleton<SPASUnityManager>.Instance.UserDataLoadMoveKey(key,
                 delegate(string userData)
                 {
                     TMonoSingleton<TutorialManager>.Instance.ClearTutorialPopups();
@@ -107,8 +107,8 @@ public class UIChangeData : UIBase
                     PlayerPrefsSerializer.DeleteKey("datasavingflagkey");
                     TMonoSingleton<DailyMissionManager>.Instance.Initialize();
                     TMonoSingleton<SceneManager>.Instance.ChangeScene(
-                        type: SceneType.kGame,
-                        transitionAnimationType: SceneTransitionAnimationType.kFadeInOutBlack);
+                        scene: SceneType.kGame,
+                        animationType: SceneTransitionAnimationType.kFadeInOutBlack);
                 },
                 delegate(RequestErrorType error)
                 {
@@ -127,15 +127,14 @@ public class UIChangeData : UIBase
                         };
                     }
                     TMonoSingleton<UIManager>.Instance.PopupController.DisplayAlertPopup(
-                        localizeName: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_information"),
-                        message: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString(string.Format("popup_desc_{0}", error.ToString())),
-                        _ButtonClickedAction: viewDelegate,
-                        opacityHeight: false);
+                        title: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_information"),
+                        body: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString(string.Format("popup_desc_{0}", error.ToString())),
+                        viewDelegate: viewDelegate);
                 });
         }
         else
         {
-            SPASUnity.Library.TMonoSingleton<SPASUnityManager>.Instance.StartService();
+            PelbeLor.Library.TMonoSingleton<SPASUnityManager>.Instance.StartService();
             yield return new WaitForSeconds(1.0f);
             UIIndicator.Display(false);
             StartCoroutine(cancelRoutine(key));
@@ -147,9 +146,8 @@ public class UIChangeData : UIBase
         UniClipboard.SetText(m_textKey.text);
                 
         TMonoSingleton<UIManager>.Instance.PopupController.DisplayAlertPopup(
-            localizeName: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_information"),
-            message: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_copyclipboard"),
-            opacityHeight: false);
+            title: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_information"),
+            body: TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_copyclipboard"));
     }
     #endregion
 }

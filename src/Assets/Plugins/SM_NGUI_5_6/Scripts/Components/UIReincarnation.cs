@@ -155,7 +155,7 @@ public class UIReincarnation : UIPopupBase
     public void OnClickCloseButton()
     {
         SoundManager.Instance.PlaySFX(DSAudioClipBox.GetAudioClip(AudioClipType.bt_navigation));
-        buttonClickEvent(UIButtonType.kClose);
+        buttonClickEvent((int)ButtonType.kCancel);
     }
 
     public void OnClickReincarnationButton()
@@ -213,7 +213,7 @@ public class UIReincarnation : UIPopupBase
                 string.Format(LogicDataManager.Instance.StringBagStorage.GetString("popup_desc_reincarnation_fail1"), noralDungeonLevel.ToString("n0")), null);
         }
 
-        buttonClickEvent(UIButtonType.kYes);
+        buttonClickEvent((int)ButtonType.kOk);
     }
 
     public void OnClickPremiumReincarnationButton()
@@ -232,7 +232,7 @@ public class UIReincarnation : UIPopupBase
 
         Action<int> buyAction = (index) =>
             {
-                if (index == (int)UIButtonType.kYes)
+                if (index == (int)ButtonType.kOk)
                 {
                     double noralDungeonLevel = LogicDataManager.Instance.GlobalValueDataStorage.GlobalValueData.resurrection_min_stage;
 
@@ -278,7 +278,7 @@ public class UIReincarnation : UIPopupBase
 
                             sendAdbrixReincarnationExperience(previousReincarnationCount + 1);
 
-                            buttonClickEvent(UIButtonType.kYes);
+                            buttonClickEvent((int)ButtonType.kOk);
                         }
                         else
                         {

@@ -6,9 +6,7 @@ using UnityEngine.UI;
 using PelbeLor.Library;
 using PelbeLor;
 #region SERVERCONTENTS_NAMESPACE
-using ServerContents;
 #endregion // SERVERCONTENTS_NAMESPACE
-using DSData;
 using DSClientData;
 
 public class UIPurchaseHealthBuffPopup : UIPopupBase
@@ -108,7 +106,7 @@ public class UIPurchaseHealthBuffPopup : UIPopupBase
             var passiveData = TMonoSingleton<LogicDataManager>.Instance.PassiveDataStorage.PassiveDataDict[storeProductData.type_id];
             List<Passive> passiveList = TMonoSingleton<UserManager>.Instance.userPlayer.userPassive.GetPassives(PassiveOwnerType.kReward);
 
-            bool isGameSpeedBuff = (passiveData.target_type == (int)DSEnum.PassiveTargetType.kGameSpeed_Fix);   //게임속도 패시브 체크
+            bool isGameSpeedBuff = (passiveData.target_type == (int)PassiveTargetType.kGameSpeed_Fix);   //게임속도 패시브 체크
             var passiveDataRewarded = passiveList.Find(x =>
             {
                 // 상품의 패시브 속성에 따라 체크 하는 값이 다름

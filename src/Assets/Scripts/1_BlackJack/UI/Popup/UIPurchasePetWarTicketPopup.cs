@@ -7,9 +7,7 @@ using UnityEngine.UI;
 using PelbeLor.Library;
 using PelbeLor;
 #region SERVERCONTENTS_NAMESPACE
-using ServerContents;
 #endregion // SERVERCONTENTS_NAMESPACE
-using DSData;
 using DSClientData;
 
 public class UIPurchasePetWarTicketPopup : UIPopupBase
@@ -121,9 +119,9 @@ public class UIPurchasePetWarTicketPopup : UIPopupBase
 
     protected void addPetWarTicket(bool isMax)
     {
-        var ticketInfo = TMonoSingleton<UserManager>.Instance.GetDungeonTicketInfo(DSEnum.DungeonType.kPet);
-        var maxCount = (int)TMonoSingleton<UserManager>.Instance.GetTicketMaxCount(DSEnum.DungeonType.kPet);        // 펫 결투장 최대 횟수
-        var refillTime = TMonoSingleton<UserManager>.Instance.GetTicketRechargeTime(DSEnum.DungeonType.kPet);      // 충전 시간
+        var ticketInfo = TMonoSingleton<UserManager>.Instance.GetDungeonTicketInfo(DungeonType.kPet);
+        var maxCount = (int)TMonoSingleton<UserManager>.Instance.GetTicketMaxCount(DungeonType.kPet);        // 펫 결투장 최대 횟수
+        var refillTime = TMonoSingleton<UserManager>.Instance.GetTicketRechargeTime(DungeonType.kPet);      // 충전 시간
 
         if (isMax == true)
         {
@@ -135,7 +133,7 @@ public class UIPurchasePetWarTicketPopup : UIPopupBase
             ticketInfo.current += 1;
         }
 
-        ClientSaveData.SaveDungeonTicketInfo(DSEnum.DungeonType.kPet, ticketInfo);
+        ClientSaveData.SaveDungeonTicketInfo(DungeonType.kPet, ticketInfo);
 
         var ui = TMonoSingleton<UIManager>.Instance.GetUI(UIType.kGame) as UIGame;
         if (null != ui)

@@ -3,11 +3,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DSData;
 #region SERVERCONTENTS_NAMESPACE
-using ServerContents;
 #endregion // SERVERCONTENTS_NAMESPACE
-using BestHTTP.JSON;
 using PelbeLor.Library;
 
 public class UIRankingRewardDetailPopup : UIPopupBase

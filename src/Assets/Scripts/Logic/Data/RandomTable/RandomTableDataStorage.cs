@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PelbeLor.Library;
-using MiniJSON;
 
 [Serializable]
 public class RandomTableDataStorage : LogicDataStorageBase

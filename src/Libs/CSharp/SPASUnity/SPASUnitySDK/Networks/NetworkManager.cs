@@ -2,7 +2,7 @@ namespace SPASUnity.Networks
 {
     using SPASProtocol;
     using SPASProtocol.Utility;
-    using SPASUnity.Library;
+    using PelbeLor.Library;
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -158,10 +158,10 @@ public class UIPurchaseGameSpeedPopup : UIPopupBase
 		double cost = purchaseStoreProductData.cost_value;
 		if (costType == CostType.kViewAD)
 		{
-			UIIndicator.Display(isImmediately: true, useTimer: true);
+			UIIndicator.Display(enable: true, displayImage: true);
 			TMonoSingleton<ADManager>.Instance.ShowRewardVideo(delegate(bool s, bool useADSkipTicket)
 			{
-				UIIndicator.Display(isImmediately: false, useTimer: true);
+				UIIndicator.Display(enable: false, displayImage: true);
 				if (s)
 				{
 					RandomTableTargetData randomTableTargetData5 = new RandomTableTargetData();
@@ -234,7 +234,7 @@ public class UIPurchaseGameSpeedPopup : UIPopupBase
 					});
 				}
 			};
-			TMonoSingleton<UIManager>.Instance.PopupController.DisplaySellPopup(TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_title_gem_use"), TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_purchasestoreitem"), isLeftMode: false, CostType.kGold, 0.0, isRightMode: true, costType, cost, popViewDelegate);
+			TMonoSingleton<UIManager>.Instance.PopupController.DisplaySellPopup(TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_title_gem_use"), TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_purchasestoreitem"), enableRewardObject: false, CostType.kGold, 0.0, enableCostButton: true, costType, cost, popViewDelegate);
 		}
 		else
 		{

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.Remoting.Messaging;
-using DarkTonic.MasterAudio;
 using PelbeLor.Library;
 using UnityEngine;
 using UnityEngine.UI;

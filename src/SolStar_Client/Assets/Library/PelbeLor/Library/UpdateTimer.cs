@@ -80,6 +80,7 @@ namespace PelbeLor.Library
         private void finish()
         {
             Stop();
+            m_isRun = false;
 
             m_finishCallback();
 

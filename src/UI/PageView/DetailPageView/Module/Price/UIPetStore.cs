@@ -299,7 +299,7 @@ public class UIPetStore : MonoBehaviour
             }
 
             ClientSaveData.SavePetStoreInfo(m_petStoreInfo);
-            TutorialManager.Instance.CheckTutorialOpenCount(TutorialManager.TutorialOpenCondition.kPurchaseFirstPet);
+            TutorialManager.Instance.CheckTutorialOpenCount(TutorialManager.TutorialOpenCondition.kPurchaseFirstPet, 1);
             RefreshScrollView();
         }
         else

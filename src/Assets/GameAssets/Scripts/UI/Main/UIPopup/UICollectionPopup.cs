@@ -119,6 +119,7 @@ public class UICollectionPopup : UIPopupBase
 			List<PetCollection> list = m_petCollectionList.FindAll((PetCollection x) => x.petCollections.TrueForAll((bool y) => y));
 			m_textCurrentCount.text = $"{((list == null) ? 0 : list.Count)} / {m_petCollectionList.Count}";
 			m_textDescription.text = LogicDataManager.Instance.StringBagStorage.GetString("message_collection_pet_desc");
+			m_scrollRect_pet.RefillCells();
 		}
 		else
 		{

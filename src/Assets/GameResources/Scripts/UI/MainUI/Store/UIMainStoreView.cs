@@ -69,10 +69,10 @@ public class UIMainStoreView : MonoBehaviour {
 			m_normal.Initialize();
 			(TMonoSingleton<UIManager>.Instance.GetUI(UIType.kGame) as UIGame).costView.Display (CostType.kGold, CostType.kGoldenKey, CostType.kCrystal);
 		} else if (tabIndex == (int)TabType.Pet) {
-			m_item.Initialize();
+			m_petStore.Initialize();
 			(TMonoSingleton<UIManager>.Instance.GetUI(UIType.kGame) as UIGame).costView.Display (CostType.kGold, CostType.kGoldenKey, CostType.kCrystal);
 		} else if (tabIndex == (int)TabType.Buff) {
-			m_petStore.Initialize();
+			m_buff.Initialize();
 			(TMonoSingleton<UIManager>.Instance.GetUI(UIType.kGame) as UIGame).costView.Display (CostType.kGold, CostType.kSoulStone, CostType.kCrystal);
 		} else if (tabIndex == (int)TabType.Crystal) {
 			m_crystal.Initialize();

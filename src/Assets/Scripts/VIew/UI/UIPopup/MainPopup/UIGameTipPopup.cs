@@ -111,12 +111,12 @@ public class UIGameTipPopup : UIPopupBase
     public void CancelButtonClicked()
     {
         TMonoSingleton<SoundManager>.Instance.PlaySFX(DSAudioClipBox.GetAudioClip(AudioClipType.bt_navigation));
-        buttonClickEvent((int)ClickButton.kCancel);
+        buttonClickEvent((int)ButtonType.kCancel);
     }
 
     public void OkayButtonClicked()
     {
         TMonoSingleton<SoundManager>.Instance.PlaySFX(DSAudioClipBox.GetAudioClip(AudioClipType.bt_activeSkill));
-        buttonClickEvent((int)ClickButton.kOkay);
+        buttonClickEvent((int)ButtonType.kOk);
     }
 }

@@ -30,9 +30,9 @@ public class UIInputChangeDataPopup : UIPopupBase
     private IEnumerator okayRoutine(string key)
     {
         UIIndicator.Display(true, true);
-        if(SPASUnity.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.IsEnableService())
+        if(PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.IsEnableService())
         {
-            SPASUnity.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.UserDataLoadMoveKey(key,
+            PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.UserDataLoadMoveKey(key,
                 (string userData) =>
                 {
                     TMonoSingleton<TutorialManager>.Instance.ClearTutorialPopups();
@@ -50,7 +50,7 @@ public class UIInputChangeDataPopup : UIPopupBase
         }
         else
         {
-            SPASUnity.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.StartService();
+            PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.StartService();
             yield return new WaitForSeconds(1.0f);
             UIIndicator.Display(false, true);
             StartCoroutine(okayRoutine(key));
@@ -67,7 +67,7 @@ public class UIInputChangeDataPopup : UIPopupBase
         TMonoSingleton<UserManager>.Instance.InitializeReincarnationCount();
         TMonoSingleton<UserManager>.Instance.userPet.UpdateUserPetCollectionInfoList();
 
-        SPASUnity.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.StartService();
+        PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.StartService();
 
         UIIndicator.Display(false, true);
         m_userGameDefaultSetting.LoadingGameScene(reloadGame);
@@ -90,6 +90,6 @@ public class UIInputChangeDataPopup : UIPopupBase
     public void OnClickCancelButton()
     {
         TMonoSingleton<SoundManager>.Instance.PlaySFX(DSAudioClipBox.GetAudioClip(AudioClipType.bt_navigation));
-        buttonClickEvent((int)ClickButton.kCancel);
+        buttonClickEvent((int)ButtonType.kCancel);
     }
 }

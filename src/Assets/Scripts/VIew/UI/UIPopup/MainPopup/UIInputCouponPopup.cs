@@ -38,9 +38,9 @@ public class UIInputCouponPopup : UIPopupBase
     private IEnumerator useCoupon(string key)
     {
         UIIndicator.Display(true, true);
-        if (SPASUnity.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.IsEnableService())
+        if (PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.IsEnableService())
         {
-            SPASUnity.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.CouponUse(key,
+            PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.CouponUse(key,
                 (SPASProtocol.RewardResultInfo reward) =>
                 {
                     DSClientData.PostInfoList postInfoList = ClientSaveData.LoadPostInfoList();
@@ -86,7 +86,7 @@ public class UIInputCouponPopup : UIPopupBase
                     TMonoSingleton<UIManager>.Instance.PopupController.DisplayAlertPopup(TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_title_receivecouponreward"),
                         TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_receivecouponreward"),
                         null);
-                    buttonClickEvent((int)ClickButton.kOkay);
+                    buttonClickEvent((int)ButtonType.kOk);
                 },
                 (SPASProtocol.RequestErrorType error) =>
                 {
@@ -98,7 +98,7 @@ public class UIInputCouponPopup : UIPopupBase
         }
         else
         {
-            SPASUnity.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.StartService();
+            PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.StartService();
             yield return new WaitForSeconds(1.0f);
             UIIndicator.Display(false, true);
             StartCoroutine(useCoupon(key));
@@ -108,6 +108,6 @@ public class UIInputCouponPopup : UIPopupBase
     public void OnClickCancelButton()
     {
         TMonoSingleton<SoundManager>.Instance.PlaySFX(DSAudioClipBox.GetAudioClip(AudioClipType.bt_navigation));
-        buttonClickEvent((int)ClickButton.kCancel);
+        buttonClickEvent((int)ButtonType.kCancel);
     }
 }

@@ -72,10 +72,10 @@ public class UIInputNicknamePopup : UIPopupBase
         {
             UIIndicator.Display(true, true);
 
-            SPASUnity.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.UserNicknameChange(nickname,
+            PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.UserNicknameChange(nickname,
                 () =>
                 {
-                    buttonClickEvent((int)ClickButton.kOkay);
+                    buttonClickEvent((int)ButtonType.kOk);
                     UIIndicator.Display(false, true);
                 },
                 (SPASProtocol.RequestErrorType error) =>
@@ -90,6 +90,6 @@ public class UIInputNicknamePopup : UIPopupBase
     public void OnClickCancelButton()
     {
         TMonoSingleton<SoundManager>.Instance.PlaySFX(DSAudioClipBox.GetAudioClip(AudioClipType.bt_navigation));
-        buttonClickEvent((int)ClickButton.kCancel);
+        buttonClickEvent((int)ButtonType.kCancel);
     }
 }

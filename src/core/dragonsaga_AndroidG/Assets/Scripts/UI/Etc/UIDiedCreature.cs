@@ -92,7 +92,7 @@ public class UIDiedCreature : MonoBehaviour
         PopupViewDelegate del = new PopupViewDelegate();
         del.ButtonClicked += (index) =>
         {
-            if (index == (int)PopupButtonType.Confirm)
+            if (index == (int)ButtonType.kOk)
             {
                 if (m_currentCreature != null && (m_currentCreature.CanRevive() == false))
                 {

@@ -20,6 +20,6 @@ public class TooltipLastHitComponent : CommonTooltipComponent
         TooltipText tooltipText = tooltipPanel_.GetComponent<TooltipText>();
         Text descText = tooltipText.Find<Text>("descText");
 
-        descText.text = LogicDataManager.textBagStorage_.GetString("MyUi_Tooltip_Text_LastHit");
+        descText.text = LogicDataManager.Instance.StringBagStorage.GetString("MyUi_Tooltip_Text_LastHit");
     }
 }

@@ -39,7 +39,7 @@ public class UIStageRankingCell : MonoBehaviour {
         m_info = info;
         m_userPublicDataKey = userPublicDataKey;
 
-        bool isMyRank = (info.UserID == SPASUnity.Library.TMonoSingleton<SPASUnityManager>.Instance.UserID);
+        bool isMyRank = (info.UserID == PelbeLor.Library.TMonoSingleton<SPASUnityManager>.Instance.UserID);
         m_textRanking.color = !isMyRank ? m_colorNickname_OtherRank : m_colorNickname_MyRank;
         m_textNickname.color = !isMyRank ? m_colorNickname_OtherRank : m_colorNickname_MyRank;
         m_textScore.color = !isMyRank ? m_colorScore_OtherRank : m_colorScore_MyRank;

@@ -1,4 +1,4 @@
-using DRABEROProtocol;
+using SPASProtocol;
 using PelbeLor.Library;
 using System;
 using System.Collections;

@@ -1,0 +1,7 @@
+public interface IPassiveOwner
+{
+    void StartPassive(Passive passive);
+    PassiveOwnerType GetOwnerType();
+    ulong GetOwnerId();
+    bool EnableOwner();
+}

@@ -1,0 +1,5 @@
+public enum ButtonType
+{
+	kCancel = 0,
+	kOk = 1,
+}

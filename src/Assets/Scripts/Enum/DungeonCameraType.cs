@@ -1,0 +1,4 @@
+public enum DungeonCameraType
+{
+	kSize = 1,
+}

@@ -1,0 +1,4 @@
+public enum GameTipType
+{
+	Equipment = 1,
+}

@@ -1,0 +1,5 @@
+public enum PetType
+{
+	kPet = 1,
+	kEgg = 2,
+}

@@ -1,0 +1,5 @@
+public enum PlayerState
+{
+	kEnter = 1,
+	kPlay = 2,
+}

@@ -1,0 +1,6 @@
+public enum UIType
+{
+	kGame = 1,
+	kChangeData = 2,
+	kRanking = 3,
+}

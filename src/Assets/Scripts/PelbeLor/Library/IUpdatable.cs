@@ -1,0 +1,5 @@
+namespace PelbeLor.Library {
+	public interface IUpdatable {
+		void Update(float dt);
+	}
+}

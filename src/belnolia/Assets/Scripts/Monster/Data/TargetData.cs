@@ -1,0 +1,6 @@
+public struct TargetData
+{
+	public Creature target;
+	public float distance;
+	public bool isDie;
+}

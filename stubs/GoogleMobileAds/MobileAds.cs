@@ -1,0 +1,51 @@
+// Stand-in for the Google Mobile Ads plug-in's GoogleMobileAds.Api types (the ad network is not available here).
+using System;
+
+namespace GoogleMobileAds.Api
+{
+    public static class MobileAds
+    {
+        public static void Initialize(string appId)
+        {
+        }
+    }
+
+    public class AdRequest
+    {
+        public class Builder
+        {
+            public AdRequest Build()
+            {
+                return new AdRequest();
+            }
+        }
+    }
+
+    public class AdSize
+    {
+        public static readonly AdSize Banner = new AdSize(320, 50);
+
+        private readonly int m_width, m_height;
+
+        public AdSize(int width, int height)
+        {
+            m_width = width;
+            m_height = height;
+        }
+    }
+
+    public enum AdPosition
+    {
+        Top,
+        Bottom,
+    }
+
+    public class Reward : EventArgs
+    {
+    }
+
+    public class AdFailedToLoadEventArgs : EventArgs
+    {
+        public string Message { get; set; }
+    }
+}

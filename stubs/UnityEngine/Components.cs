@@ -1,16 +1,26 @@
 // Stand-in for Unity's scene components Camera, Canvas, CanvasGroup, Renderer, SpriteRenderer and
 // AudioSource (engine not available here): they hold their state; nothing is drawn or heard.
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
+        private static readonly List<Camera> s_enabled = new List<Camera>();
+
         public float orthographicSize { get; set; } = 5f;
         public int cullingMask { get; set; } = -1;
 
         // The enabled cameras of the scene.
-        public static Camera[] allCameras => FindObjectsOfType<Camera>();
+        public static Camera[] allCameras
+        {
+            get
+            {
+                s_enabled.RemoveAll(c => !c);
+                return s_enabled.ToArray();
+            }
+        }
 
         // The camera tagged "MainCamera" (or named "Main Camera"); one is made when the scene has none.
         public static Camera main
@@ -35,6 +45,16 @@ namespace UnityEngine
             float scale = Screen.height / (2f * orthographicSize);
             Vector3 p = transform.position;
             return new Vector3((position.x - Screen.width / 2f) / scale + p.x, (position.y - Screen.height / 2f) / scale + p.y, position.z + p.z);
+        }
+
+        internal override void EngineEnable()
+        {
+            s_enabled.Add(this);
+        }
+
+        internal override void EngineDisable()
+        {
+            s_enabled.Remove(this);
         }
     }
 

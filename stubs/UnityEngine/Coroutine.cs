@@ -22,10 +22,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -88,7 +84,7 @@ namespace UnityEngine
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
-            if (routine == null) return null;
+            if (routine == null || Object.IsDead(owner)) return null;
             if (!owner.gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
@@ -118,7 +114,7 @@ namespace UnityEngine
         {
             foreach (Coroutine c in s_running.ToArray())
             {
-                if (c.m_done || c.m_readyFrame > Time.frameCount || c.m_wait is WaitForEndOfFrame) continue;
+                if (c.m_done || c.m_readyFrame > Time.frameCount) continue;
                 bool ready;
                 switch (c.m_wait)
                 {
@@ -130,15 +126,6 @@ namespace UnityEngine
                     default: ready = true; break;
                 }
                 if (ready) c.Resume();
-            }
-            s_running.RemoveAll(c => c.m_done);
-        }
-
-        internal static void RunEndOfFrame()
-        {
-            foreach (Coroutine c in s_running.ToArray())
-            {
-                if (!c.m_done && c.m_wait is WaitForEndOfFrame) c.Resume();
             }
             s_running.RemoveAll(c => c.m_done);
         }

@@ -32,6 +32,11 @@ namespace UnityEngine
             Report(exception.GetType().Name + ": " + exception.Message + site, "Exception: " + exception);
         }
 
+        internal static void ResetCounts()
+        {
+            s_seen.Clear();
+        }
+
         private static void Report(string key, string text)
         {
             s_seen.TryGetValue(key, out int count);

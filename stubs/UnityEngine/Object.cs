@@ -106,18 +106,23 @@ namespace UnityEngine
         }
 
         // Active, enabled components of a type in the scene (used by the host and tests).
-        public static T[] FindObjectsOfType<T>() where T : Object
+        public static Object[] FindObjectsOfType(Type type)
         {
-            var result = new List<T>();
+            var result = new List<Object>();
             foreach (GameObject go in PlayerLoop.AllObjects())
             {
                 if (!go.activeInHierarchy) continue;
                 foreach (Component c in go.m_components)
                 {
-                    if (c is T t && !c.m_destroyed && (!(c is Behaviour b) || b.enabled)) result.Add(t);
+                    if (type.IsInstanceOfType(c) && !c.m_destroyed && (!(c is Behaviour b) || b.enabled)) result.Add(c);
                 }
             }
             return result.ToArray();
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);
         }
 
         internal Object ShallowCopy()

@@ -52,7 +52,6 @@ namespace UnityEngine
                 if (animator.m_enabledState && !animator.m_destroyed) animator.Tick(Time.deltaTime);
             }
             CallEach("LateUpdate");
-            Coroutine.RunEndOfFrame();
             FlushDestroyQueue();
         }
 
@@ -128,6 +127,7 @@ namespace UnityEngine
             PlayerPrefs.Clear();
             Caching.ClearCache();
             Application.ResetState();
+            Debug.ResetCounts();
         }
 
         internal static IEnumerable<GameObject> AllObjects()

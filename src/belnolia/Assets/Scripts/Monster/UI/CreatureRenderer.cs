@@ -6,7 +6,6 @@ public abstract class CreatureRenderer : PrefabObject
 	protected Dictionary<CreatureAnimationType, string> m_animations = new Dictionary<CreatureAnimationType, string>();
 
 	private Animator m_animator;
-	private string m_currentAnimation;
 
 	public CreatureRenderer(int id)
 	{
@@ -73,11 +72,10 @@ public abstract class CreatureRenderer : PrefabObject
 		Animator animator = getAnimator();
 		animator.speed = speed;
 
-		if (!isForce && m_currentAnimation == m_animations[type])
+		if (!isForce && animator.GetCurrentAnimatorStateInfo(0).IsName(m_animations[type]))
 			return;
 
-		m_currentAnimation = m_animations[type];
-		animator.Play(m_currentAnimation, 0, 0f);
+		animator.Play(m_animations[type], 0, 0f);
 	}
 
 	public float GetLenth(CreatureAnimationType type)

@@ -1,0 +1,135 @@
+// Does Unity's part for the game's scripts: the scenes' root objects (there are no scene files),
+// the frame loop, the user's clicks and typing, and what the screen shows.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Host
+{
+    // The root object of each scene after the logo scene, by the Scene table's sceneName.
+    private static readonly Dictionary<string, Type> s_sceneMasters = new Dictionary<string, Type>
+    {
+        { "Game", typeof(GameSceneMaster) },
+        { "ChangeData", typeof(ChangeDataSceneMaster) },
+        { "RefreshGame", typeof(RefreshGameScene) },
+    };
+
+    public static void Start()
+    {
+        PlayerLoop.SceneLoader = loadScene;
+        PlayerLoop.BuildScene(() =>
+        {
+            buildUIRoot();
+            Placeholder.CreateSceneObject<UIIndicator>("UIIndicator");
+            Placeholder.CreateSceneObject<DeeplinkReceiver>("DeeplinkReceiver");
+            Placeholder.CreateSceneObject<ApplicationMain>("ApplicationMain");
+        });
+    }
+
+    private static void loadScene(string sceneName)
+    {
+        buildUIRoot();
+        Type master;
+        if (s_sceneMasters.TryGetValue(sceneName, out master))
+        {
+            Placeholder.CreateSceneObject("SceneMaster").AddComponent(master);
+        }
+    }
+
+    private static void buildUIRoot()
+    {
+        GameObject root = Placeholder.CreateSceneObject("UI Root");
+        Placeholder.CreateSceneObject("PopupCanvas", root.transform);
+        Placeholder.CreateSceneObject("UIEffectParent", root.transform);
+    }
+
+    // Runs one command: frames N | seconds S | click Type.Method [arg] | type Type text | screen.
+    // Returns false on quit.
+    public static bool Execute(string line, Action<string> output)
+    {
+        string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#")) return true;
+        string rest = words.Length > 1 ? words[1] : string.Empty;
+        switch (words[0])
+        {
+            case "frames": PlayerLoop.RunFrames(int.Parse(rest)); break;
+            case "seconds": PlayerLoop.RunSeconds(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+            case "click": output(Click(rest)); break;
+            case "type": output(Type(rest)); break;
+            case "screen": output(Screen()); break;
+            case "quit": PlayerLoop.SendApplicationQuit(); return false;
+            default: output("unknown command: " + words[0]); break;
+        }
+        return !Application.QuitRequested;
+    }
+
+    // A button press: calls the handler on the active component of that type, as the scene's button would.
+    public static string Click(string target)
+    {
+        string[] parts = target.Split(new[] { ' ' }, 2);
+        int dot = parts[0].LastIndexOf('.');
+        Component component = find(parts[0].Substring(0, dot));
+        if (component == null) return "no active " + parts[0].Substring(0, dot);
+        string name = parts[0].Substring(dot + 1);
+        MethodInfo method = null;
+        for (Type t = component.GetType(); t != null && method == null; t = t.BaseType)
+        {
+            method = t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
+        }
+        if (method == null) return "no method " + parts[0];
+        object[] args = parts.Length > 1 ? new[] { convert(parts[1], method.GetParameters()[0].ParameterType) } : null;
+        object result = method.Invoke(component, args);
+        if (result is System.Collections.IEnumerator routine) ((MonoBehaviour)component).StartCoroutine(routine);
+        return "clicked " + parts[0];
+    }
+
+    // Typing: the text goes into the first active input field under the component of that type.
+    public static string Type(string target)
+    {
+        string[] parts = target.Split(new[] { ' ' }, 2);
+        Component component = find(parts[0]);
+        InputField field = component == null ? null : component.GetComponentsInChildren<InputField>(false).FirstOrDefault();
+        if (field == null) return "no input field in " + parts[0];
+        field.text = parts.Length > 1 ? parts[1] : string.Empty;
+        return "typed into " + parts[0];
+    }
+
+    // What is visible: each active, non-empty text by its path, popups last.
+    public static string Screen()
+    {
+        var lines = new List<KeyValuePair<bool, string>>();
+        foreach (Graphic graphic in UnityEngine.Object.FindObjectsOfType<Graphic>())
+        {
+            string text = graphic is Text ? ((Text)graphic).text : graphic is TMPro.TextMeshProUGUI ? ((TMPro.TextMeshProUGUI)graphic).text : null;
+            if (string.IsNullOrEmpty(text) || !graphic.gameObject.activeInHierarchy) continue;
+            string path = pathOf(graphic.transform);
+            lines.Add(new KeyValuePair<bool, string>(path.Contains("/PopupCanvas/"), path + ": " + text.Replace("\n", "\\n")));
+        }
+        var sb = new StringBuilder();
+        foreach (var l in lines.Where(l => !l.Key).Concat(lines.Where(l => l.Key))) sb.AppendLine(l.Value);
+        return sb.ToString().TrimEnd();
+    }
+
+    private static Component find(string typeName)
+    {
+        return UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
+            .LastOrDefault(c => c.GetType().Name == typeName && c.gameObject.activeInHierarchy);
+    }
+
+    private static object convert(string value, Type type)
+    {
+        if (type.IsEnum) return Enum.Parse(type, value);
+        return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+    }
+
+    private static string pathOf(Transform t)
+    {
+        return t.parent == null ? t.name : pathOf(t.parent) + "/" + t.name;
+    }
+}

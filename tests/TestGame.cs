@@ -1,0 +1,63 @@
+// Test helpers: the server stand-in (started once for the run) and a fresh engine and data folder per test.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class TestGame
+{
+    private static string s_serverUrl;
+
+    public static string RepoRoot
+    {
+        get
+        {
+            DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(dir.FullName, "src", "Assets"))) dir = dir.Parent;
+            return dir.FullName;
+        }
+    }
+
+    // Runs the game server stand-in on a free port of 127.0.0.1 with its own state file; returns its URL.
+    public static string StartServer(params string[] options)
+    {
+        string dll = Directory.GetFiles(Path.Combine(RepoRoot, "stubs", "GameServer", "bin"), "GameServer.dll", SearchOption.AllDirectories)
+            .OrderByDescending(File.GetLastWriteTimeUtc).First();
+        var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false, WorkingDirectory = RepoRoot };
+        foreach (string arg in new[] { dll, "--port", "0", "--data", Path.Combine(NewFolder(), "state.json") }.Concat(options)) info.ArgumentList.Add(arg);
+        Process server = Process.Start(info);
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
+        string line = server.StandardOutput.ReadLine();
+        return line.Split(' ')[3];
+    }
+
+    public static string NewFolder()
+    {
+        string path = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(path);
+        return path;
+    }
+
+    // A fresh engine, an empty data folder (a new device) and the shared server.
+    public static void Reset(string serverUrl = null)
+    {
+        PlayerLoop.Reset();
+        Application.persistentDataPath = NewFolder();
+        NetworkConfig.RequestUrl = serverUrl ?? (s_serverUrl ?? (s_serverUrl = StartServer()));
+    }
+
+    // Runs frames until the condition holds; false if it never did within the given game seconds.
+    public static bool RunUntil(Func<bool> condition, float seconds = 60f)
+    {
+        for (int i = 0; i < seconds / PlayerLoop.FrameStep; i++)
+        {
+            if (condition()) return true;
+            PlayerLoop.RunFrame();
+        }
+        return condition();
+    }
+}

@@ -43,6 +43,7 @@ public static class Host
 
     private static void buildUIRoot()
     {
+        Placeholder.CreateSceneObject<Camera>("Main Camera");
         GameObject root = Placeholder.CreateSceneObject("UI Root");
         Placeholder.CreateSceneObject("PopupCanvas", root.transform);
         Placeholder.CreateSceneObject("UIEffectParent", root.transform);
@@ -100,7 +101,7 @@ public static class Host
         return "typed into " + parts[0];
     }
 
-    // What is visible: each active, non-empty text by its path, popups last.
+    // What is visible: each active, non-empty text by its path, then the open popups and their texts.
     public static string Screen()
     {
         var lines = new List<KeyValuePair<bool, string>>();
@@ -110,6 +111,10 @@ public static class Host
             if (string.IsNullOrEmpty(text) || !graphic.gameObject.activeInHierarchy) continue;
             string path = pathOf(graphic.transform);
             lines.Add(new KeyValuePair<bool, string>(path.Contains("/PopupCanvas/"), path + ": " + text.Replace("\n", "\\n")));
+        }
+        foreach (UIPopupBase popup in UnityEngine.Object.FindObjectsOfType<UIPopupBase>())
+        {
+            lines.Add(new KeyValuePair<bool, string>(true, "popup " + popup.GetType().Name));
         }
         var sb = new StringBuilder();
         foreach (var l in lines.Where(l => !l.Key).Concat(lines.Where(l => l.Key))) sb.AppendLine(l.Value);

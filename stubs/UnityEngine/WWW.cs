@@ -1,8 +1,8 @@
 // Stand-in for Unity's UnityEngine.WWW and WWWForm (engine not available here).
 // file:// reads a file (a query "?..." is ignored); Android's "jar:file://X!/assets/Y" reads
 // X/Assets/StreamingAssets/Y (the APK's assets are the StreamingAssets). http(s):// is a real
-// request (GET, or POST form-urlencoded with a WWWForm) that starts at once; the first look at
-// isDone/text/bytes/error waits for its answer, so the frame loop never spins past a reply.
+// request (GET, or POST form-urlencoded with a WWWForm) that starts at once; isDone is false in the
+// frame that made it; after that, the first look at isDone/text/bytes/error waits for its answer, so the frame loop never spins past a reply.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,6 +34,7 @@ namespace UnityEngine
         private bool m_done;
         private string m_cacheKey;
         private AssetBundle m_assetBundle;
+        private readonly int m_startFrame = Time.frameCount;
 
         public WWW(string url) : this(url, null)
         {
@@ -70,6 +71,8 @@ namespace UnityEngine
         {
             get
             {
+                // As in Unity, an answer is never there in the frame that asked.
+                if (Time.frameCount <= m_startFrame) return false;
                 Complete();
                 return true;
             }

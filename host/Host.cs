@@ -74,7 +74,7 @@ public static class Host
     {
         string[] parts = target.Split(new[] { ' ' }, 2);
         int dot = parts[0].LastIndexOf('.');
-        Component component = find(parts[0].Substring(0, dot));
+        Component component = Find(parts[0].Substring(0, dot));
         if (component == null) return "no active " + parts[0].Substring(0, dot);
         string name = parts[0].Substring(dot + 1);
         MethodInfo method = null;
@@ -94,7 +94,7 @@ public static class Host
     public static string Type(string target)
     {
         string[] parts = target.Split(new[] { ' ' }, 2);
-        Component component = find(parts[0]);
+        Component component = Find(parts[0]);
         InputField field = component == null ? null : component.GetComponentsInChildren<InputField>(false).FirstOrDefault();
         if (field == null) return "no input field in " + parts[0];
         field.text = parts.Length > 1 ? parts[1] : string.Empty;
@@ -121,7 +121,8 @@ public static class Host
         return sb.ToString().TrimEnd();
     }
 
-    private static Component find(string typeName)
+    // The active component of that type (the one opened last), or null.
+    public static Component Find(string typeName)
     {
         return UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
             .LastOrDefault(c => c.GetType().Name == typeName && c.gameObject.activeInHierarchy);

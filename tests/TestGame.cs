@@ -25,7 +25,8 @@ public static class TestGame
     // Runs the game server stand-in on a free port of 127.0.0.1 with its own state file; returns its URL.
     public static string StartServer(params string[] options)
     {
-        string dll = Directory.GetFiles(Path.Combine(RepoRoot, "stubs", "GameServer", "bin"), "GameServer.dll", SearchOption.AllDirectories)
+        string artifacts = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "..", "..", "GameServer"));
+        string dll = Directory.GetFiles(Directory.Exists(artifacts) ? artifacts : Path.Combine(RepoRoot, "stubs", "GameServer", "bin"), "GameServer.dll", SearchOption.AllDirectories)
             .OrderByDescending(File.GetLastWriteTimeUtc).First();
         var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false, WorkingDirectory = RepoRoot };
         foreach (string arg in new[] { dll, "--port", "0", "--data", Path.Combine(NewFolder(), "state.json") }.Concat(options)) info.ArgumentList.Add(arg);

@@ -3,6 +3,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -12,15 +13,7 @@ public static class TestGame
 {
     private static string s_serverUrl;
 
-    public static string RepoRoot
-    {
-        get
-        {
-            DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "src", "Assets"))) dir = dir.Parent;
-            return dir.FullName;
-        }
-    }
+    public static readonly string RepoRoot = Path.GetFullPath(typeof(TestGame).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "RepoRoot").Value);
 
     // Runs the game server stand-in on a free port of 127.0.0.1 with its own state file; returns its URL.
     public static string StartServer(params string[] options)
@@ -47,6 +40,7 @@ public static class TestGame
     public static void Reset(string serverUrl = null)
     {
         PlayerLoop.Reset();
+        Application.dataPath = Path.Combine(RepoRoot, "src");
         Application.persistentDataPath = NewFolder();
         NetworkConfig.RequestUrl = serverUrl ?? (s_serverUrl ?? (s_serverUrl = StartServer()));
     }

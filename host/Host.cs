@@ -27,6 +27,7 @@ public static class Host
             buildUIRoot();
             Placeholder.CreateSceneObject<UIIndicator>("UIIndicator");
             Placeholder.CreateSceneObject<DeeplinkReceiver>("DeeplinkReceiver");
+            Placeholder.CreateSceneObject<UnityDeeplinks>("UnityDeeplinks");
             Placeholder.CreateSceneObject<ApplicationMain>("ApplicationMain");
         });
     }
@@ -45,7 +46,9 @@ public static class Host
     {
         Placeholder.CreateSceneObject<Camera>("Main Camera");
         GameObject root = Placeholder.CreateSceneObject("UI Root");
+        root.AddComponent<CanvasAutoSetResolution>();
         Placeholder.CreateSceneObject("PopupCanvas", root.transform);
+        Placeholder.CreateSceneObject<TooltipTextComponent>("TooltipTextComponent", root.transform);
         Placeholder.CreateSceneObject("UIEffectParent", root.transform);
     }
 

@@ -93,6 +93,7 @@ namespace UnityEngine
             OpenedUrls.Clear();
             QuitRequested = false;
             targetFrameRate = -1;
+            Input.s_pressFrame = -1;
         }
     }
 
@@ -147,7 +148,7 @@ namespace UnityEngine
     public static class Input
     {
         private static readonly HashSet<KeyCode> s_pressed = new HashSet<KeyCode>();
-        private static int s_pressFrame = -1;
+        internal static int s_pressFrame = -1;
 
         public static bool multiTouchEnabled { get; set; } = true;
 

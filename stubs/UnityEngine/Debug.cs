@@ -11,6 +11,9 @@ namespace UnityEngine
         private static readonly bool s_verbose = Environment.GetEnvironmentVariable("UNITY_LOG") == "1";
         private static readonly Dictionary<string, int> s_seen = new Dictionary<string, int>();
 
+        // Exceptions logged so far (the engine logs exceptions from the game's callbacks instead of throwing).
+        public static int ExceptionCount { get; private set; }
+
         public static void Log(object message)
         {
             if (s_verbose) Console.Error.WriteLine(message);
@@ -28,6 +31,7 @@ namespace UnityEngine
 
         public static void LogException(Exception exception)
         {
+            ExceptionCount++;
             string site = exception.StackTrace?.Split('\n')[0];
             Report(exception.GetType().Name + ": " + exception.Message + site, "Exception: " + exception);
         }

@@ -110,6 +110,8 @@ namespace UnityEngine
         // Destroys everything and clears the engine's state for a fresh run.
         public static void Reset()
         {
+            // The last run ends as an app ends: its objects get OnDisable and OnDestroy (where the game leaves its static events).
+            foreach (GameObject go in GetRootGameObjects()) DestroyNow(go, true);
             foreach (GameObject go in s_objects.ToArray())
             {
                 go.m_destroyed = true;
@@ -127,6 +129,7 @@ namespace UnityEngine
             PlayerPrefs.Clear();
             Caching.ClearCache();
             Application.ResetState();
+            Purchasing.StandardPurchasingModule.TakePaidReceipt();
             Debug.ResetCounts();
         }
 

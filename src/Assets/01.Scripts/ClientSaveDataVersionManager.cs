@@ -357,7 +357,7 @@ public class ClientSaveDataVersionManager
 
             for(int i = 0; i < passiveGroupList.Count; ++i)
             {
-                if(ClientSaveData.CheckEnableCharacterPassive(passiveGroupList[i].passive_id) == true)
+                if(ClientSaveData.CheckEnableCharacterSkill(passiveGroupList[i].passive_id) == true)
                 {
                     serializeData.forceEnableCharacterPassiveIds.Add(passiveGroupList[i].passive_id);
                 }
@@ -551,7 +551,7 @@ public class ClientSaveDataVersionManager
 
             for (int i = 0; i < passiveGroupList.Count; ++i)
             {
-                if (ClientSaveData.CheckEnableCharacterPassive(passiveGroupList[i].passive_id) == true)
+                if (ClientSaveData.CheckEnableCharacterSkill(passiveGroupList[i].passive_id) == true)
                 {
                     serializeData.forceEnableCharacterPassiveIds.Add(passiveGroupList[i].passive_id);
                 }
@@ -752,7 +752,7 @@ public class ClientSaveDataVersionManager
 
             for (int i = 0; i < passiveGroupList.Count; ++i)
             {
-                if (ClientSaveData.CheckEnableCharacterPassive(passiveGroupList[i].passive_id) == true)
+                if (ClientSaveData.CheckEnableCharacterSkill(passiveGroupList[i].passive_id) == true)
                 {
                     serializeData.forceEnableCharacterPassiveIds.Add(passiveGroupList[i].passive_id);
                 }
@@ -1109,7 +1109,7 @@ public class ClientSaveDataVersionManager
         // 풀려있는 특성
         for (int i = 0; i<data.forceEnableCharacterPassiveIds.Count; ++i)
         {
-            ClientSaveData.SaveEnableCharacterPassive(data.forceEnableCharacterPassiveIds[i]);
+            ClientSaveData.SaveEnableCharacterSkill(data.forceEnableCharacterPassiveIds[i]);
         }
 
     }

@@ -409,11 +409,11 @@ public class GameSceneMaster : MonoBehaviour
         TMonoSingleton<UIManager>.Instance.Open(UIType.kGame);
 
         UIGame uiGame = TMonoSingleton<UIManager>.Instance.GetUI(UIType.kGame) as UIGame;
-        uiGame.GetMainStoreView().GetBuffStore().AddPassives();
 
         uiGame.CheckTopMenuBuffIconTimer();
         uiGame.DrawCurrentPartyMemeberDiedCreature();
         uiGame.InitializeViews();
+        uiGame.GetMainStoreView().GetBuffStore().AddPassives();
 
         PartyMemberData partyMemberData = TMonoSingleton<UserManager>.Instance.playerPartyData.PartyMembers[DungeonType.kNormal];
         Hero heroInfo = TMonoSingleton<UserManager>.Instance.userHero.FindHero(partyMemberData.creatureIds[0]);

@@ -314,7 +314,7 @@ public class UITreasureStore : MonoBehaviour
         }
 
         CostType costType = (CostType)productData.cost_type;
-        double cost = productData.cost_value;
+        double cost = productData.cost_value - productData.cost_value * TMonoSingleton<UserManager>.Instance.userPlayer.adjustPurchaseTreasureConsumptionRateValue * 0.01 - TMonoSingleton<UserManager>.Instance.userPlayer.adjustPurchaseTreasureConsumptionValue;
 
         // 크리스탈일 경우 구매 확인 팝업.
         if (costType == CostType.kCrystal)

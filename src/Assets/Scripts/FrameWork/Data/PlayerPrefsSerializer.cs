@@ -15,6 +15,11 @@ public static class PlayerPrefsSerializer
 
     public static void SetData<T>(string key, T data)
     {
+        if (data == null)
+        {
+            PlayerPrefs.DeleteKey(key);
+            return;
+        }
         using (MemoryStream stream = new MemoryStream())
         {
             new BinaryFormatter().Serialize(stream, data);

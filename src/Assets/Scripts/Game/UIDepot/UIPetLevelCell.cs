@@ -363,7 +363,7 @@ public class UIPetLevelCell : MonoBehaviour {
             double tmp_LevelUp10Cost = 0;
             double tmp_LevelUpMaxCost = 0;
 
-            tmp_curRunningCost = CommonLogic.CalculateRequireCost(pet.statLevel, pet.statLevel + 1, tmp_curRunningPetStatus.levelup_cost, tmp_curRunningPetStatus.levelup_cost_add, tmp_curRunningPetStatus.attack_add_decrease, (int)tmp_curRunningPetStatus.attack_add_decrease_range);
+            tmp_curRunningCost = CommonLogic.CalculateRequireCost(pet.statLevel, pet.statLevel + 1, tmp_curRunningPetStatus.levelup_cost, tmp_curRunningPetStatus.levelup_cost_add, tmp_curRunningPetStatus.levelup_cost_add_decrease, (int)tmp_curRunningPetStatus.levelup_cost_add_decrease_range);
 
             m_buttonLevelUp.SetCost(tmp_curRunningCostType, tmp_curRunningCost);
             m_buttonLevelUp.SetName(string.Format("+{0}1", TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("ui_pet_status_up")));
@@ -374,8 +374,8 @@ public class UIPetLevelCell : MonoBehaviour {
                 int numLevelToUp10 = Mathf.Min(pet.GetStatMaxLevel() - pet.statLevel, 10);
                 int numLevelToUpMax = Mathf.Min(pet.GetStatMaxLevel() - pet.statLevel, 100);
 
-                tmp_LevelUp10Cost = CommonLogic.CalculateRequireCost(pet.statLevel, pet.statLevel + numLevelToUp10, tmp_curRunningPetStatus.levelup_cost, tmp_curRunningPetStatus.levelup_cost_add, tmp_curRunningPetStatus.attack_add_decrease, (int)tmp_curRunningPetStatus.attack_add_decrease_range);
-                tmp_LevelUpMaxCost = CommonLogic.CalculateRequireCost(pet.statLevel, pet.statLevel + numLevelToUpMax, tmp_curRunningPetStatus.levelup_cost, tmp_curRunningPetStatus.levelup_cost_add, tmp_curRunningPetStatus.attack_add_decrease, (int)tmp_curRunningPetStatus.attack_add_decrease_range);
+                tmp_LevelUp10Cost = CommonLogic.CalculateRequireCost(pet.statLevel, pet.statLevel + numLevelToUp10, tmp_curRunningPetStatus.levelup_cost, tmp_curRunningPetStatus.levelup_cost_add, tmp_curRunningPetStatus.levelup_cost_add_decrease, (int)tmp_curRunningPetStatus.levelup_cost_add_decrease_range);
+                tmp_LevelUpMaxCost = CommonLogic.CalculateRequireCost(pet.statLevel, pet.statLevel + numLevelToUpMax, tmp_curRunningPetStatus.levelup_cost, tmp_curRunningPetStatus.levelup_cost_add, tmp_curRunningPetStatus.levelup_cost_add_decrease, (int)tmp_curRunningPetStatus.levelup_cost_add_decrease_range);
 
                 // LevelUp 10
                 if ( numLevelToUp10 > 1 && TMonoSingleton<UserManager>.Instance.IsEnoughCost(tmp_curRunningCostType, tmp_LevelUp10Cost) )

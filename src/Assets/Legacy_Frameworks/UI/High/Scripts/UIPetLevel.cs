@@ -362,7 +362,7 @@ public class UIPetLevel : MonoBehaviour
 		PetStatusData statusData = pet.statusData;
 		CostType		costType = (CostType)statusData.levelup_cost_type;
 
-		double	requiredCost = CommonLogic.CalculateRequireCost(pet.statLevel, pet.statLevel + 1, statusData.levelup_cost, statusData.levelup_cost_add, statusData.attack_add_decrease, (int)statusData.attack_add_decrease_range);
+		double	requiredCost = CommonLogic.CalculateRequireCost(pet.statLevel, pet.statLevel + 1, statusData.levelup_cost, statusData.levelup_cost_add, statusData.levelup_cost_add_decrease, (int)statusData.levelup_cost_add_decrease_range);
 		if ( UserManager.Instance.IsEnoughCost(costType, requiredCost) )
 		{
 			UserManager.Instance.AddCost(costType, -requiredCost);
@@ -396,7 +396,7 @@ public class UIPetLevel : MonoBehaviour
 		PetStatusData statusData = pet.statusData;
 		CostType		costType = (CostType)statusData.levelup_cost_type;
 		
-		double	requiredCost = CommonLogic.CalculateRequireCost(pet.statLevel, adjustedLevel, statusData.levelup_cost, statusData.levelup_cost_add, statusData.attack_add_decrease, (int)statusData.attack_add_decrease_range);
+		double	requiredCost = CommonLogic.CalculateRequireCost(pet.statLevel, adjustedLevel, statusData.levelup_cost, statusData.levelup_cost_add, statusData.levelup_cost_add_decrease, (int)statusData.levelup_cost_add_decrease_range);
 		if ( UserManager.Instance.IsEnoughCost(costType, requiredCost) )
 		{
 			UserManager.Instance.AddCost(costType, -requiredCost);
@@ -430,7 +430,7 @@ public class UIPetLevel : MonoBehaviour
 		PetStatusData statusData = pet.statusData;
 		CostType		costType = (CostType)statusData.levelup_cost_type;
 
-		double requiredCost = CommonLogic.CalculateRequireCost(pet.statLevel, adjustedLevel, statusData.levelup_cost, statusData.levelup_cost_add, statusData.attack_add_decrease, (int)statusData.attack_add_decrease_range);
+		double requiredCost = CommonLogic.CalculateRequireCost(pet.statLevel, adjustedLevel, statusData.levelup_cost, statusData.levelup_cost_add, statusData.levelup_cost_add_decrease, (int)statusData.levelup_cost_add_decrease_range);
 		if (UserManager.Instance.IsEnoughCost(costType, requiredCost) == true)
 		{
 			UserManager.Instance.AddCost(costType, -requiredCost);

@@ -34,7 +34,12 @@ public static class Host
 
     private static void loadScene(string sceneName)
     {
-        buildUIRoot();
+        GameObject root = buildUIRoot();
+        if (sceneName == "Game")
+        {
+            // The ranking screen is hidden in the scene until UIManager.Open shows it.
+            Placeholder.CreateSceneObject("UIRanking", root.transform).SetActive(false);
+        }
         Type master;
         if (s_sceneMasters.TryGetValue(sceneName, out master))
         {
@@ -42,7 +47,7 @@ public static class Host
         }
     }
 
-    private static void buildUIRoot()
+    private static GameObject buildUIRoot()
     {
         Placeholder.CreateSceneObject<Camera>("Main Camera");
         GameObject root = Placeholder.CreateSceneObject("UI Root");
@@ -50,6 +55,7 @@ public static class Host
         Placeholder.CreateSceneObject("PopupCanvas", root.transform);
         Placeholder.CreateSceneObject<TooltipTextComponent>("TooltipTextComponent", root.transform);
         Placeholder.CreateSceneObject("UIEffectParent", root.transform);
+        return root;
     }
 
     // Runs one command: frames N | seconds S | click Type.Method [arg] | type Type text | screen.

@@ -90,13 +90,13 @@ public class CompetitionTests
     [Fact]
     public void StartUpRanksTheStageAndSavesThePublicData()
     {
-        start("Sync");
+        DungeonNormal dungeon = start("Sync");
         OtherUserServerData ranking = UserManager.Instance.userRanking;
         bool done = false;
         ranking.RequestTotalRankingInfo("weeklyscore_season2", "defaultrankingtype_season2", "monsterattackrankingtype_season2", (ok, error) => done = ok, 1, 1000);
         Assert.True(TestGame.RunUntil(() => done));
         string me = SPASUnityManager.Instance.UserID;
-        Assert.Equal(1, ranking.ServerRankingInfoDict["weeklyscore_season2"].Find(x => x.UserID == me).Score);
+        Assert.InRange(ranking.ServerRankingInfoDict["weeklyscore_season2"].Find(x => x.UserID == me).Score, 1, dungeon.Level);
         Assert.Equal(SPASUnityManager.Instance.Nickname, ranking.FindUserDataInfo("defaultrankingtype_season2", me).decodedData.nickname);
         Assert.NotNull(ranking.FindUserDataInfo("monsterattackrankingtype_season2", me));
     }

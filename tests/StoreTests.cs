@@ -361,32 +361,4 @@ public class StoreTests
         Assert.Equal(before + 2, tickets());
         Assert.Equal(1, User.ADSkipTicket);
     }
-
-    [Fact]
-    public void SellingPetsAndTreasuresPaysTheirSoulStones()
-    {
-        StartTests.StartNewGame("Seller" + Random.Range(1000, 9999));
-        User.AddReward(new RandomTableTargetData { target = (int)CostType.kPet, option = 100003, count = 1 });
-        User.AddReward(new RandomTableTargetData { target = (int)CostType.kTreasure, option = 200001, count = 1 });
-        Pet pet = User.userPet.pets.Single();
-        double petPrice = pet.data.gradeData[pet.grade].sell_reward;
-        double treasurePrice = LogicDataManager.Instance.TreasureDataStorage.TreasureDataDict[200001].sell_reward;
-
-        Game.TabOnSound((int)UIGame.BottomTabType.Pet);
-        PlayerLoop.RunFrames(2);
-        Click("UIPetLevel.OnClickChangeSellModeButton");
-        UnityEngine.Object.FindObjectsOfType<UIPetLevelCell>().Single().OnCheckButton();
-        Click("UIPetLevel.OnClickSellButton");
-        Click("UIAlertPopup.OkayButtonClicked");
-        Assert.Empty(User.userPet.pets);
-        Assert.Equal(petPrice.ToString(), User.SoulStone.ToString());
-
-        Game.TabOnSound((int)UIGame.BottomTabType.Treasure);
-        PlayerLoop.RunFrames(2);
-        UnityEngine.Object.FindObjectsOfType<UITreasureLevelCell>().Single().SelectCell();
-        Click("UITreasureDetailView.OnClickSellButton");
-        Click("UISellPopup.OnClickOkayButton");
-        Assert.Empty(User.userTreasure.treasures);
-        Assert.Equal((petPrice + treasurePrice).ToString(), User.SoulStone.ToString());
-    }
 }

@@ -183,6 +183,16 @@ public class UITests
     }
 
     [Fact]
+    public void BackKeyLeavesAPopupThatIgnoresIt()
+    {
+        StartGame("Ignore");
+        Popups.DisplayCheatingDetectorPopup();
+        PressBack();
+        Assert.NotNull(Popups.GetCurrentPopup(UIPopupType.kCheatingDetector));
+        Assert.Equal(1, Popups.GetCurrentEnablePopupCount());
+    }
+
+    [Fact]
     public void RankingScreenOpensThroughUIManagerAndTheBackKeyReturnsToTheGame()
     {
         StartGame("Rank");
@@ -233,6 +243,18 @@ public class UITests
         Assert.Contains(Strings.GetString("tooltip.notenoughcost.kgold"), Host.Screen());
         UserManager.Instance.AddCost(CostType.kGold, 1e9);
         Assert.Equal(1f, levelUp.canvasGroup.alpha);
+
+        // A crystal price never fades (a short payment opens the crystal store instead).
+        Popups.DisplaySellPopup(Strings.GetString("popup_title_gem_use"), Strings.GetString("popup_desc_purchasestoreitem"), false, CostType.kGold, 0, true, CostType.kCrystal, 1e9, null);
+        Assert.Equal(1f, Host.Find("UISellPopup").transform.Find("m_costButton").GetComponent<CostButton>().canvasGroup.alpha);
+    }
+
+    [Fact]
+    public void GameScreenTickerShowsLoadingTips()
+    {
+        StartGame("Tips");
+        var tips = LogicDataManager.Instance.LoadingTipDataStorage.LoadingTipDataList.Select(t => Strings.GetString(t.desc)).ToList();
+        Assert.Contains(Child<Text>(Game, "m_textTooltip").text, tips);
     }
 
     [Fact]

@@ -22,7 +22,7 @@ namespace GooglePlayGames
 {
     // Once activated it is the platform behind UnityEngine.Social. Google Play services cannot be reached here,
     // so sign-in answers false and the user stays signed out.
-    public class PlayGamesPlatform : ISocialPlatform, ILocalUser
+    public class PlayGamesPlatform : Local
     {
         public static bool DebugLogEnabled { get; set; }
 
@@ -41,25 +41,6 @@ namespace GooglePlayGames
             }
             Social.Active = Instance;
             return Instance;
-        }
-
-        public ILocalUser localUser => this;
-
-        public bool authenticated => false;
-
-        public void Authenticate(Action<bool> callback)
-        {
-            callback?.Invoke(false);
-        }
-
-        public void ReportProgress(string achievementID, double progress, Action<bool> callback)
-        {
-            callback?.Invoke(false);
-        }
-
-        // Shown only to a signed-in user.
-        public void ShowAchievementsUI()
-        {
         }
     }
 }

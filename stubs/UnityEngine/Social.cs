@@ -20,7 +20,8 @@ namespace UnityEngine.SocialPlatforms
         void ShowAchievementsUI();
     }
 
-    internal sealed class LocalPlatform : ISocialPlatform, ILocalUser
+    // Unity's platform without a sign-in service.
+    public class Local : ISocialPlatform, ILocalUser
     {
         public ILocalUser localUser => this;
         public bool authenticated => false;
@@ -48,7 +49,7 @@ namespace UnityEngine
     public static class Social
     {
         // The platform behind Social; a platform SDK may install its own.
-        public static ISocialPlatform Active { get; set; } = new LocalPlatform();
+        public static ISocialPlatform Active { get; set; } = new Local();
 
         public static ILocalUser localUser => Active.localUser;
 

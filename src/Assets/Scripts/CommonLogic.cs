@@ -12,7 +12,7 @@ using SPASUnity;
 /// </summary>
 public static class CommonLogic
 {
-    private const string m_kContactUsMailAddress = "support@pelbelor.com";
+    private const string m_kContactUsMailAddress = "support@mail.example";
 
     private static BadWordFilter m_badWordFilter = null;
 

@@ -7,7 +7,6 @@ using PelbeLor.Library;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
-using Random = UnityEngine.Random;
 
 public class BattleTests
 {
@@ -24,9 +23,12 @@ public class BattleTests
     private static LogicDataManager Data => LogicDataManager.Instance;
     private static UserManager User => UserManager.Instance;
 
+    private static int s_games = 1000;
+
+    // A new game; the nickname is unique in the run (the server refuses a taken one).
     private static DungeonNormal NewGame()
     {
-        return StartTests.StartNewGame("Bat" + Random.Range(1000, 9999));
+        return StartTests.StartNewGame("Bat" + s_games++);
     }
 
     // Runs frames until the condition holds, pressing OK on the tutorials that open meanwhile (they stop time).

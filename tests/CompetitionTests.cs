@@ -116,11 +116,7 @@ public class CompetitionTests
         wait("UIAttendancePopup");
         StartTests.WaitForNormalDungeon();
 
-        string dataFolder = Application.persistentDataPath;
-        PlayerLoop.Reset();
-        Application.persistentDataPath = dataFolder;
-        Host.Start();
-        StartTests.When("ApplicationMain", "click ApplicationMain.PlayGame");
+        StoreTests.Relaunch();
         StartTests.WaitForNormalDungeon();
         Assert.Null(Host.Find("UIRankingRewardPopup"));
         Assert.Equal(2, ClientSaveData.LoadPostInfoList().postInfoList.Count(x => x.titleKey == "mail_name_4"));

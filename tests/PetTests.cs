@@ -6,16 +6,18 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 
 public class PetTests
 {
     private static UserManager User => UserManager.Instance;
     private static Hero hero => User.userHero.FindHero(User.playerPartyData.PartyMembers[DungeonType.kNormal].creatureIds[0]);
 
+    private static int s_games = 1000;
+
+    // A new game; the nickname is unique in the run (the server refuses a taken one).
     private static DungeonNormal start()
     {
-        return StartTests.StartNewGame("Pet" + Random.Range(1000, 9999));
+        return StartTests.StartNewGame("Pet" + s_games++);
     }
 
     private static void reward(CostType type, double count, int option = 0)
@@ -187,7 +189,7 @@ public class PetTests
         Host.Start();
         StartTests.When("UITermsPopup", "click UITermsPopup.OkayButtonClicked");
         StartTests.When("ApplicationMain", "click ApplicationMain.PlayGame");
-        StartTests.When("UIInputNicknamePopup", "type UIInputNicknamePopup Pet" + Random.Range(1000, 9999));
+        StartTests.When("UIInputNicknamePopup", "type UIInputNicknamePopup Pet" + s_games++);
         click("UIInputNicknamePopup.OnClickOkayButton");
         StartTests.When("UIAlertPopup", "click UIAlertPopup.OkayButtonClicked");
         StartTests.When("UISelectFirstCharacterPopup", "click UISelectFirstCharacterPopup.OnClickCharacterPortraitButton 2");

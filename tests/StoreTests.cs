@@ -64,15 +64,21 @@ public class StoreTests
         PlayerLoop.RunFrames(30);
     }
 
-    // The next run of the game on this device.
+    // The next run of the game on this device, to the normal dungeon.
     private static void Restart()
     {
-        string dataFolder = Application.persistentDataPath;
+        Relaunch();
+        StartTests.WaitForNormalDungeon();
+    }
+
+    // The next run of the game on the device whose data is in dataFolder (this one by default).
+    internal static void Relaunch(string dataFolder = null)
+    {
+        dataFolder = dataFolder ?? Application.persistentDataPath;
         PlayerLoop.Reset();
         Application.persistentDataPath = dataFolder;
         Host.Start();
         StartTests.When("ApplicationMain", "click ApplicationMain.PlayGame");
-        StartTests.WaitForNormalDungeon();
     }
 
     private static int Posts()

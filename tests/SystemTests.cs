@@ -108,11 +108,7 @@ public class SystemTests
         StartTests.When("UIChangeData", "click UIChangeData.OnClickCopyKeyButton");
         Assert.Equal(key, UniClipboard.GetText());
 
-        string dataFolder = Application.persistentDataPath;
-        PlayerLoop.Reset();
-        Application.persistentDataPath = dataFolder;
-        Host.Start();
-        StartTests.When("ApplicationMain", "click ApplicationMain.PlayGame");
+        StoreTests.Relaunch();
         WaitForScene(SceneType.kChangeData);
         StartTests.When("UIChangeData", "click UIChangeData.OnClickCancelButton");
         StartTests.When("UIAlertPopup", "click UIAlertPopup.OkayButtonClicked");
@@ -161,10 +157,7 @@ public class SystemTests
         WaitForScene(SceneType.kGame);
 
         // The first device's key is used up: cancelling there is refused, its data is wiped and the game quits.
-        PlayerLoop.Reset();
-        Application.persistentDataPath = dataFolder;
-        Host.Start();
-        StartTests.When("ApplicationMain", "click ApplicationMain.PlayGame");
+        StoreTests.Relaunch(dataFolder);
         WaitForScene(SceneType.kChangeData);
         StartTests.When("UIChangeData", "click UIChangeData.OnClickCancelButton");
         StartTests.When("UIAlertPopup", "click UIAlertPopup.OkayButtonClicked");

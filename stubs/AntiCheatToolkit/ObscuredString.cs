@@ -22,8 +22,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
         public static implicit operator ObscuredString(string value) => value == null ? null : new ObscuredString(value);
 
-        public static implicit operator string(ObscuredString value) => value?.ToString();
-
         public override string ToString()
         {
             char[] chars = new char[hiddenChars.Length];

@@ -23,20 +23,11 @@ namespace GoogleMobileAds.Api
 
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize(320, 50);
-
-        private readonly int m_width, m_height;
-
-        public AdSize(int width, int height)
-        {
-            m_width = width;
-            m_height = height;
-        }
+        public static readonly AdSize Banner = new AdSize();
     }
 
     public enum AdPosition
     {
-        Top,
         Bottom,
     }
 

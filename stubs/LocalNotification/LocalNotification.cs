@@ -21,8 +21,6 @@ public static class LocalNotification
         set { PlayerPrefs.SetInt(EnabledKey, value ? 1 : 0); }
     }
 
-    public static IReadOnlyList<Scheduled> Pending => s_scheduled;
-
     // Schedules a notification delaySeconds from now, replacing one with the same id; nothing is scheduled while disabled.
     public static void SendNotification(int id, long delaySeconds, string message)
     {

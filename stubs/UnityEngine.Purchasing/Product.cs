@@ -6,8 +6,6 @@ namespace UnityEngine.Purchasing
     public enum ProductType
     {
         Consumable,
-        NonConsumable,
-        Subscription,
     }
 
     public class ProductDefinition
@@ -42,7 +40,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase => true;
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 
     public class ProductCollection

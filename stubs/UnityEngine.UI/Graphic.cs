@@ -6,20 +6,8 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
-        private Color m_color = Color.white;
-        private Material m_material;
-
-        public Color color
-        {
-            get { return m_color; }
-            set { m_color = value; }
-        }
-
-        public Material material
-        {
-            get { return m_material; }
-            set { m_material = value; }
-        }
+        public Color color { get; set; } = Color.white;
+        public Material material { get; set; }
 
         public RectTransform rectTransform
         {
@@ -33,14 +21,9 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        private Sprite m_sprite;
         private float m_fillAmount = 1f;
 
-        public Sprite sprite
-        {
-            get { return m_sprite; }
-            set { m_sprite = value; }
-        }
+        public Sprite sprite { get; set; }
 
         public float fillAmount
         {

@@ -15,7 +15,6 @@ namespace UnityEngine.UI
 
         private RectTransform m_content;
         private Vector2 m_normalizedPosition;
-        private ScrollRectEvent m_onValueChanged = new ScrollRectEvent();
 
         // The content; on a placeholder a missing one is made as the child "Content".
         public RectTransform content
@@ -28,11 +27,7 @@ namespace UnityEngine.UI
             set { m_content = value; }
         }
 
-        public ScrollRectEvent onValueChanged
-        {
-            get { return m_onValueChanged; }
-            set { m_onValueChanged = value; }
-        }
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
         public float horizontalNormalizedPosition
         {
@@ -50,7 +45,7 @@ namespace UnityEngine.UI
         {
             if (position == m_normalizedPosition) return;
             m_normalizedPosition = position;
-            m_onValueChanged.Invoke(position);
+            onValueChanged.Invoke(position);
         }
 
         // Stops the scrolling inertia; nothing moves by itself here.

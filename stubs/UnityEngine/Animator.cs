@@ -104,7 +104,7 @@ namespace UnityEngine
                 {
                     GameObject receiver = m_eventReceiver != null ? m_eventReceiver : gameObject;
                     if (e.Value == "!SetActive") gameObject.SetActive(false);
-                    else receiver.SendMessage(e.Value, null, SendMessageOptions.RequireReceiver);
+                    else receiver.SendMessage(e.Value, null);
                     if (m_clip != clip || !m_enabledState) return;
                 }
             }

@@ -135,12 +135,9 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        // Times the device was asked to vibrate (nothing to vibrate here).
-        public static int VibrateCount { get; private set; }
-
+        // Nothing to vibrate here.
         public static void Vibrate()
         {
-            VibrateCount++;
         }
     }
 

@@ -37,11 +37,6 @@ namespace UnityEngine
             return m_gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return m_gameObject.GetComponent(type);
-        }
-
         public Component GetComponent(string type)
         {
             return m_gameObject.GetComponent(type);
@@ -55,16 +50,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return m_gameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public void SendMessage(string methodName)
-        {
-            m_gameObject.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            m_gameObject.SendMessage(methodName, value);
         }
 
         // Engine callbacks; MonoBehaviour turns them into the script's messages.
@@ -139,16 +124,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName)
         {
             Coroutine.Stop(this, c => c.m_methodName == methodName);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Coroutine.Stop(this, c => c.m_routine == routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            Coroutine.Stop(this, c => c == routine);
         }
 
         public void StopAllCoroutines()

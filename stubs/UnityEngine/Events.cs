@@ -5,35 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
     public delegate void UnityAction<T0>(T0 arg0);
-
-    [Serializable]
-    public class UnityEvent
-    {
-        [NonSerialized] private List<UnityAction> m_listeners = new List<UnityAction>();
-
-        public void AddListener(UnityAction call)
-        {
-            m_listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            m_listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_listeners.Clear();
-        }
-
-        public void Invoke()
-        {
-            foreach (UnityAction call in m_listeners.ToArray()) call();
-        }
-    }
 
     [Serializable]
     public abstract class UnityEvent<T0>
@@ -43,16 +15,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             m_listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            m_listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_listeners.Clear();
         }
 
         public void Invoke(T0 arg0)

@@ -4,12 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions
-    {
-        RequireReceiver = 0,
-        DontRequireReceiver = 1,
-    }
-
     public sealed class GameObject : Object
     {
         [NonSerialized] internal readonly List<Component> m_components = new List<Component>();
@@ -136,17 +130,12 @@ namespace UnityEngine
 
         public void SendMessage(string methodName)
         {
-            Messages.Send(this, methodName, null, true, SendMessageOptions.RequireReceiver);
+            Messages.Send(this, methodName, null, true);
         }
 
         public void SendMessage(string methodName, object value)
         {
-            Messages.Send(this, methodName, value, false, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            Messages.Send(this, methodName, value, false, options);
+            Messages.Send(this, methodName, value, false);
         }
 
         // Finds an active object by name, or by a path of names ("A/B"; a leading '/' means a root).

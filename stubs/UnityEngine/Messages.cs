@@ -76,7 +76,7 @@ namespace UnityEngine
         }
 
         // SendMessage: calls the method on every script of an active object.
-        internal static void Send(GameObject go, string name, object value, bool noValue, SendMessageOptions options)
+        internal static void Send(GameObject go, string name, object value, bool noValue)
         {
             if (Object.IsDead(go) || !go.activeInHierarchy) return;
             bool received = false;
@@ -90,7 +90,7 @@ namespace UnityEngine
                 received = true;
                 Invoke(m, c, m.GetParameters().Length == 0 ? null : new[] { value });
             }
-            if (!received && options == SendMessageOptions.RequireReceiver)
+            if (!received)
             {
                 Debug.LogError("SendMessage " + name + " has no receiver!");
             }

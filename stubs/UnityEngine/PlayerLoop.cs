@@ -148,10 +148,7 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type)) return go.m_transform;
             foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type t in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                {
-                    if (t != null && go.FindComponent(t) == null) AddComponent(go, t);
-                }
+                if (go.FindComponent(require.m_Type0) == null) AddComponent(go, require.m_Type0);
             }
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(go, c);

@@ -13,10 +13,6 @@ namespace UnityEngine
     {
         private readonly byte[] m_bytes;
 
-        public TextAsset() : this(new byte[0], "")
-        {
-        }
-
         internal TextAsset(byte[] bytes, string name)
         {
             m_bytes = bytes;
@@ -40,10 +36,6 @@ namespace UnityEngine
     }
 
     public class Texture : Object
-    {
-    }
-
-    public class Texture2D : Texture
     {
     }
 
@@ -89,11 +81,6 @@ namespace UnityEngine
             return Load(path, typeof(T)) as T;
         }
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             string key = systemTypeInstance.FullName + "|" + path.ToLowerInvariant();
@@ -122,13 +109,14 @@ namespace UnityEngine
         }
 
         // The prefab rule: the last segment of the path names the prefab and its component class
-        // (found by name in the loaded assemblies); no such class gives a plain placeholder object.
+        // (found by name in the loaded assemblies, or the class PrefabData.txt gives for a prefab named
+        // otherwise); no such class gives a plain placeholder object.
         // The prefab stays outside the scene; Instantiate makes the live copy.
         private static GameObject LoadPrefab(string path)
         {
             string name = path.Substring(path.LastIndexOf('/') + 1);
             var prefab = new GameObject(name) { m_placeholder = true, m_asset = true };
-            Type type = Placeholder.FindType(name);
+            Type type = Placeholder.FindType(Placeholder.PrefabData(name) ?? name);
             if (type != null) prefab.AddComponent(type);
             return prefab;
         }

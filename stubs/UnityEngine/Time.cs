@@ -22,11 +22,6 @@ namespace UnityEngine
             get { return (float)s_time; }
         }
 
-        public static float unscaledTime
-        {
-            get { return (float)s_unscaledTime; }
-        }
-
         public static float realtimeSinceStartup
         {
             get { return (float)s_unscaledTime; }

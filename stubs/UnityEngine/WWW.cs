@@ -63,7 +63,6 @@ namespace UnityEngine
             return www;
         }
 
-        public string url => m_url;
         public float progress => m_done ? 1f : 0f;
         public override bool keepWaiting => !isDone;
 

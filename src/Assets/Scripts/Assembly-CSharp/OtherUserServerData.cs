@@ -27,19 +27,11 @@ public class OtherUserServerData
         }
     }
 
+    // kRankingKeys is in ContentsType order (kStage first).
     public static string ConverContentsTypeToKey(ContentsType type)
     {
-        switch (type)
-        {
-            case ContentsType.kStage:
-                return "weeklyscore_season2";
-            case ContentsType.kMonsterAttack:
-                return "monsterattack_season2";
-            case ContentsType.kPetWar:
-                return "petwar_season2";
-            default:
-                return string.Empty;
-        }
+        int index = type - ContentsType.kStage;
+        return index >= 0 && index < kRankingKeys.Length ? kRankingKeys[index] : string.Empty;
     }
 
     private static void callback(Action<bool, RequestErrorType> result, bool success, RequestErrorType error)

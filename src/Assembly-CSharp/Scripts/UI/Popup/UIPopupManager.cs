@@ -76,13 +76,13 @@ public class UIPopupManager
 		}
 	}
 
-	private IUIPopUp GeneratePopup(UIPopupType type, string prefabName = null)
+	private IUIPopUp GeneratePopup(UIPopupType type)
 	{
 		if (m_popupList.Count > 0)
 		{
 			m_popupList[m_popupList.Count - 1].DisablePopup();
 		}
-		IUIPopUp popup = InstantiationHelper.Instantiate(TMonoSingleton<ResourceManager>.Instance.Load<GameObject>("Prefabs/PopupUI/" + (prefabName ?? string.Format("UI{0}Popup", type.ToString().Remove(0, 1)))), m_popupUIRoot, false).GetComponent<IUIPopUp>();
+		IUIPopUp popup = InstantiationHelper.Instantiate(TMonoSingleton<ResourceManager>.Instance.Load<GameObject>(string.Format("Prefabs/PopupUI/UI{0}Popup", type.ToString().Remove(0, 1))), m_popupUIRoot, false).GetComponent<IUIPopUp>();
 		popup.EnablePopup();
 		return popup;
 	}
@@ -183,7 +183,7 @@ public class UIPopupManager
 
 	public void DisplayReincarnationPopup(PopupViewDelegate viewDelegate = null, bool ignoreESCKey = false)
 	{
-		IUIPopUp iUIPopUp = GeneratePopup(UIPopupType.kReincarnation, "UIReincarnation");
+		IUIPopUp iUIPopUp = GeneratePopup(UIPopupType.kReincarnation);
 		iUIPopUp.SetDepth(m_popupList.Count);
 		UIReincarnation uIReincarnation = iUIPopUp as UIReincarnation;
 		uIReincarnation.SetViewDelegate((viewDelegate != null) ? viewDelegate : new PopupViewDelegate(), ignoreESCKey);
@@ -243,7 +243,7 @@ public class UIPopupManager
 
 	public void DisplayCollectionPetDetailPopup(PetData data, int grade, PopupViewDelegate viewDelegate = null, bool ignoreESCKey = false)
 	{
-		IUIPopUp iUIPopUp = GeneratePopup(UIPopupType.kCollectionPetDetail, "UICollectionPopupPetDetailPopup");
+		IUIPopUp iUIPopUp = GeneratePopup(UIPopupType.kCollectionPetDetail);
 		iUIPopUp.SetDepth(m_popupList.Count);
 		UICollectionPopupPetDetailPopup uICollectionPopupPetDetailPopup = iUIPopUp as UICollectionPopupPetDetailPopup;
 		uICollectionPopupPetDetailPopup.SetViewDelegate((viewDelegate != null) ? viewDelegate : new PopupViewDelegate(), ignoreESCKey);
@@ -253,7 +253,7 @@ public class UIPopupManager
 
 	public void DisplayCollectionTreasureDetailPopup(TreasureData data, PopupViewDelegate viewDelegate = null, bool ignoreESCKey = false)
 	{
-		IUIPopUp iUIPopUp = GeneratePopup(UIPopupType.kCollectionTreasureDetail, "UICollectionPopupTreasureDetailPopup");
+		IUIPopUp iUIPopUp = GeneratePopup(UIPopupType.kCollectionTreasureDetail);
 		iUIPopUp.SetDepth(m_popupList.Count);
 		UICollectionPopupTreasureDetailPopup uICollectionPopupTreasureDetailPopup = iUIPopUp as UICollectionPopupTreasureDetailPopup;
 		uICollectionPopupTreasureDetailPopup.SetViewDelegate((viewDelegate != null) ? viewDelegate : new PopupViewDelegate(), ignoreESCKey);

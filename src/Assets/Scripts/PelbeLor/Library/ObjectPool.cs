@@ -11,14 +11,12 @@ namespace PelbeLor.Library {
 		private Func<T, bool> m_reusable;
 		private Func<T> m_create;
 		private Action<T> m_initialize;
-		private Action<T> m_destroy;
 
 		public ObjectPool(int defaultCount, Func<T, bool> reusable, Func<T> create, Action<T> initialize, Action<T> destroy) {
 			m_objects = new List<T>(defaultCount);
 			m_reusable = reusable;
 			m_create = create;
 			m_initialize = initialize;
-			m_destroy = destroy;
 
 			for (int i = 0; i < defaultCount; i++) {
 				m_objects.Add(m_create());

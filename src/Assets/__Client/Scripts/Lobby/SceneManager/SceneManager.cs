@@ -128,7 +128,7 @@ public class SceneManager : TMonoSingleton<SceneManager>
 
     private SceneTransition GetSceneTransition(SceneTransitionAnimationType type)
     {
-        string name = (SceneTransitionAnimationType.kBasic == type) ? "SceneTransition/SceneTransitionBasic" : "SceneTransition/SceneTransitionFadeInOut";
+        string name = string.Format("SceneTransition/UISceneTransition_{0}", type.ToString());
 
         GameObject prefab = Resources.Load<GameObject>(name);
         GameObject instance = Instantiate<GameObject>(prefab);

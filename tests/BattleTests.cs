@@ -398,31 +398,70 @@ public class BattleTests
         Assert.True(Play(() => DungeonManager.Instance.GetCurrentDungeon() == dungeon && dungeon.GetState() == DungeonState.kPlay, 20f));
     }
 
+    // Puts the pet into the pet war party, fights the listed opponent of that index and waits for the result popup.
+    private static Dungeon FightPetWar(Pet pet, Func<DSClientData.PetWarOpponentListData, int> opponent)
+    {
+        Click("UIGame.TabOnSound 4");
+        Click("UICompetitionView.OnClickPetWarPartyButton");
+        UIPetParty party = (UIPetParty)Host.Find("UIPetParty");
+        party.GetComponentsInChildren<UIPetSimpleListCell>(false)[User.userPet.pets.IndexOf(pet)].OnClickPetCell();
+        party.SaveButton();
+        Assert.True(Play(() => Host.Find("UIAlertPopup") != null, 5f));
+        Click("UIAlertPopup.OkayButtonClicked");
+        Assert.True(Play(() => Host.Find("UICompetitionPetWarView") != null && ClientSaveData.LoadPetWarOpponentListData() != null, 10f));
+        Click("UICompetitionPetWarView.OnClickSelectButton " + opponent(ClientSaveData.LoadPetWarOpponentListData()));
+        Assert.True(Play(() => DungeonManager.Instance.GetCurrentDungeon() is DungeonPet started && started.GetState() == DungeonState.kPlay, 20f));
+        Dungeon petWar = DungeonManager.Instance.GetCurrentDungeon();
+        Assert.All(petWar.GetUser().GetCreatureGroup().GetCreatures(), c => Assert.IsType<PetWarCreature>(c));
+        Assert.True(Play(() => Host.Find("UIPetWarResultPopup") != null, 120f));
+        return petWar;
+    }
+
+    private static string PetWarResult(string text) => Host.Find("UIPetWarResultPopup").transform.Find(text).GetComponent<UnityEngine.UI.Text>().text;
+
     [Fact]
     public void PetWarEndsWhenASideIsWipedAndShowsTheResult()
     {
         NewGame();
         User.AddReward(new RandomTableTargetData { target = (int)CostType.kPet, option = 100003, count = 1 });
-        Click("UIGame.TabOnSound 4");
-        Click("UICompetitionView.OnClickPetWarPartyButton");
-        UIPetParty party = (UIPetParty)Host.Find("UIPetParty");
-        party.GetComponentsInChildren<UIPetSimpleListCell>(false).First().OnClickPetCell();
-        party.SaveButton();
-        Assert.True(Play(() => Host.Find("UIAlertPopup") != null, 5f));
-        Click("UIAlertPopup.OkayButtonClicked");
-        Assert.True(Play(() => Host.Find("UICompetitionPetWarView") != null, 10f));
-        Click("UICompetitionPetWarView.OnClickSelectButton 0");
-        Assert.True(Play(() => DungeonManager.Instance.GetCurrentDungeon() is DungeonPet pet && pet.GetState() == DungeonState.kPlay, 20f));
-        Dungeon petWar = DungeonManager.Instance.GetCurrentDungeon();
-        Assert.All(petWar.GetUser().GetCreatureGroup().GetCreatures(), c => Assert.IsType<PetWarCreature>(c));
-
-        Assert.True(Play(() => Host.Find("UIPetWarResultPopup") != null, 120f));
+        Dungeon petWar = FightPetWar(User.userPet.pets.First(), _ => 0);
         bool userWiped = petWar.GetUser().GetCreatureGroup().GetCreatures().All(c => c.IsDie());
         Assert.True(userWiped || Enemies(petWar).All(c => c.IsDie()));
-        string result = Host.Find("UIPetWarResultPopup").transform.Find("m_textDescription").GetComponent<UnityEngine.UI.Text>().text;
+        string result = PetWarResult("m_textDescription");
         m_out.WriteLine($"pet war: user wiped {userWiped}, result {result}");
         Assert.Equal(Data.StringBagStorage.GetString(userWiped ? "popup_desc_petwardefeat" : "popup_desc_petwarvictory"), result);
         DSClientData.PetWarOpponentListData opponents = ClientSaveData.LoadPetWarOpponentListData();
         Assert.Equal(userWiped ? MatchingResultType.LoseOrDraw : MatchingResultType.Win, opponents.foughtFlagList[0]);
+    }
+
+    [Fact]
+    public void PetWarWinRaisesTheSeasonScoreByTheRuleReward()
+    {
+        NewGame();
+        User.AddReward(new RandomTableTargetData { target = (int)CostType.kGoldenKey, count = 100000 });
+        User.AddReward(new RandomTableTargetData { target = (int)CostType.kPet, option = 100004, count = 1 });
+        Pet pet = User.userPet.pets.Last();
+        Click("UIGame.TabOnSound 1");
+        UnityEngine.Object.FindObjectsOfType<UIPetLevelCell>()[User.userPet.pets.IndexOf(pet)].SelectInformationButton();
+        PlayerLoop.RunFrames(2);
+        for (int i = 0; i < 3; i++) Click("UIPetDetailView.levelUpSelected_10");
+        Assert.Equal(30, pet.level);
+
+        DSClientData.UserPetWarMatchData opponent = null;
+        Dungeon petWar = FightPetWar(pet, list => { opponent = list.matchDataList[0]; return 0; });
+        Assert.All(Enemies(petWar), c => Assert.True(c.IsDie()));
+        Assert.Equal(Data.StringBagStorage.GetString("popup_desc_petwarvictory"), PetWarResult("m_textDescription"));
+
+        // win: max(victory_min, atk_victory_default + min((opponent - current) / victory_range, victory_add)), from 1000 (pvp_score_default)
+        GlobalValueData global = Data.GlobalValueDataStorage.GlobalValueData;
+        int current = (int)global.pvp_score_default;
+        int reward = (int)Math.Max(global.pvp_score_victory_min, global.pvp_score_atk_victory_default + (long)Math.Min((opponent.score - current) / global.pvp_score_victory_range, global.pvp_score_victory_add));
+        SPASProtocol.RankingInfo ranking = null;
+        User.userRanking.GetMyRankingInfo("petwar_season2", r => ranking = r);
+        Assert.True(Play(() => ranking != null, 5f));
+        m_out.WriteLine($"pet war win: opponent {opponent.decodedData.nickname} score {opponent.score}, reward {reward}, score {ranking.Score}, result {PetWarResult("m_textResult")}");
+        Assert.Equal(current + reward, (int)ranking.Score);
+        Assert.Equal(string.Format(Data.StringBagStorage.GetString("popup_desc_petwarresult"), current + reward, "+" + reward), PetWarResult("m_textResult"));
+        Assert.Equal(MatchingResultType.Win, ClientSaveData.LoadPetWarOpponentListData().foughtFlagList[0]);
     }
 }

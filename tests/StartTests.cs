@@ -19,9 +19,13 @@ public class StartTests
         return Host.Find("UIAlertPopup").transform.Find("m_textBody").GetComponent<Text>().text;
     }
 
+    private static readonly HashSet<string> s_nicknames = new HashSet<string>();
+
     // A first run from an empty data folder: terms, start, prologue, nickname, first character, game scene.
+    // A nickname this test run has used already is made unique (the server refuses a taken one).
     public static DungeonNormal StartNewGame(string nickname)
     {
+        while (!s_nicknames.Add(nickname)) nickname = nickname.Substring(0, System.Math.Min(nickname.Length, 9)) + s_nicknames.Count;
         TestGame.Reset();
         Host.Start();
         When("UITermsPopup", "click UITermsPopup.OkayButtonClicked");

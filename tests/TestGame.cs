@@ -36,10 +36,11 @@ public static class TestGame
         return path;
     }
 
-    // A fresh engine, an empty data folder (a new device) and the shared server.
+    // A fresh engine with the same random sequence each time, an empty data folder (a new device) and the shared server.
     public static void Reset(string serverUrl = null)
     {
         PlayerLoop.Reset();
+        UnityEngine.Random.InitState(1);
         Application.dataPath = Path.Combine(RepoRoot, "src");
         Application.persistentDataPath = NewFolder();
         NetworkConfig.RequestUrl = serverUrl ?? (s_serverUrl ?? (s_serverUrl = StartServer()));

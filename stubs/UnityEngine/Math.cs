@@ -142,7 +142,12 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static readonly System.Random s_random = new System.Random();
+        private static System.Random s_random = new System.Random();
+
+        public static void InitState(int seed)
+        {
+            s_random = new System.Random(seed);
+        }
 
         // Integer range: max exclusive; float range: max inclusive.
         public static int Range(int min, int max) => min < max ? s_random.Next(min, max) : min;

@@ -66,6 +66,13 @@ public class PetTests
         return all<UIPetLevelCell>()[User.userPet.pets.IndexOf(pet)];
     }
 
+    // The pet tab, then the pet's detail view.
+    private static void openDetail(Pet pet)
+    {
+        click("UIGame.TabOnSound 1");
+        press(petCell(pet).SelectInformationButton);
+    }
+
     private static Pet givePet(int id)
     {
         reward(CostType.kPet, 1, id);
@@ -247,8 +254,7 @@ public class PetTests
         reward(CostType.kGoldenKey, 1000);
         Pet pet = givePet(100001);
         double keys = cost(CostType.kGoldenKey);
-        click("UIGame.TabOnSound 1");
-        press(petCell(pet).SelectInformationButton);
+        openDetail(pet);
         click("UIPetDetailView.levelUpSelected");
         click("UIPetDetailView.levelUpSelected_10");
         Assert.Equal(12, pet.level);
@@ -280,8 +286,7 @@ public class PetTests
         start();
         reward(CostType.kGoldenKey, 1000);
         Pet pet = givePet(100001);
-        click("UIGame.TabOnSound 1");
-        press(petCell(pet).SelectInformationButton);
+        openDetail(pet);
         click("UIPetDetailView.levelUpSelected_10");
         press(all<UIPassiveCell>()[0].transform.Find("m_costButton").GetComponent<CostButton>().OnClickButton);
         Assert.Equal(1, pet.passives[0].level);
@@ -295,8 +300,7 @@ public class PetTests
         reward(CostType.kHammer, 100);
         Pet pet = givePet(100001), material = givePet(100001);
         double hammers = cost(CostType.kHammer);
-        click("UIGame.TabOnSound 1");
-        press(petCell(pet).SelectInformationButton);
+        openDetail(pet);
         click("UIPetDetailView.OnClickGradeUpButton");
         click("UIPetUpgradeView.OnClickSelectMaterialButton");
         press(under<UIPetSimpleListCell>("UI Root/UIGame/m_petView/m_selectMaterialView/m_scrollRect")[0].OnClickPetCell);
@@ -576,8 +580,7 @@ public class PetTests
         click("UICharacterView.levelUp_Character_100");
         click("UICharacterView.levelUp_Character_100");
         Assert.Equal(LogicDataManager.Instance.CharacterLevelDataStorage.CharacterMaxLevel, hero.level);
-        click("UIGame.TabOnSound 1");
-        press(petCell(pet).SelectInformationButton);
+        openDetail(pet);
         click("UIPetDetailView.levelUpSelected_100");
         click("UIPetDetailView.levelUpSelected_100");
         Assert.Equal(pet.data.gradeData[1].max_level, pet.level);
@@ -591,8 +594,7 @@ public class PetTests
         reward(CostType.kHammer, 100);
         Pet pet = givePet(100001);
         double hammers = cost(CostType.kHammer);
-        click("UIGame.TabOnSound 1");
-        press(petCell(pet).SelectInformationButton);
+        openDetail(pet);
         click("UIPetDetailView.OnClickGradeUpButton");
         click("UIPetUpgradeView.upgradeButtonSelected");
         Assert.Equal(1, pet.grade);

@@ -58,7 +58,7 @@ public static class Host
         return root;
     }
 
-    // Runs one command: frames N | seconds S | click Type.Method [arg] | type Type text | screen.
+    // Runs one command: frames N | seconds S | click Type[#N].Method [arg] | type Type[#N] text | screen.
     // Returns false on quit.
     public static bool Execute(string line, Action<string> output)
     {
@@ -94,7 +94,17 @@ public static class Host
         }
         if (method == null) return "no method " + parts[0];
         object[] args = parts.Length > 1 ? new[] { convert(parts[1], method.GetParameters()[0].ParameterType) } : null;
-        object result = method.Invoke(component, args);
+        object result;
+        try
+        {
+            result = method.Invoke(component, args);
+        }
+        catch (TargetInvocationException e)
+        {
+            // As Unity's event system does: the exception is logged and the game goes on.
+            Debug.LogException(e.InnerException);
+            return "exception in " + parts[0];
+        }
         if (result is System.Collections.IEnumerator routine) ((MonoBehaviour)component).StartCoroutine(routine);
         return "clicked " + parts[0];
     }
@@ -130,11 +140,12 @@ public static class Host
         return sb.ToString().TrimEnd();
     }
 
-    // The active component of that type (the one opened last), or null.
+    // The active component of that type (the one opened last), or with "Type#N" the Nth from 0 in list order; or null.
     public static Component Find(string typeName)
     {
-        return UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
-            .LastOrDefault(c => c.GetType().Name == typeName && c.gameObject.activeInHierarchy);
+        string[] parts = typeName.Split('#');
+        var found = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.GetType().Name == parts[0] && c.gameObject.activeInHierarchy);
+        return parts.Length > 1 ? found.ElementAtOrDefault(int.Parse(parts[1])) : found.LastOrDefault();
     }
 
     private static object convert(string value, Type type)

@@ -191,6 +191,7 @@ public class BattleTests
     public void ActiveSkillHitsEveryEnemyAndThenCoolsDown()
     {
         DungeonNormal dungeon = NewGame();
+        Click("UICharacterView.Tab 1");
         UICharacterPassiveCell cell = UnityEngine.Object.FindObjectsOfType<UICharacterPassiveCell>()
             .First(c => Field<Passive>(c, "m_currentPassive").data.condition_type == (int)PassiveConditionType.kCharacterActiveSkill);
         Passive skill = Field<Passive>(cell, "m_currentPassive");

@@ -106,6 +106,9 @@ public class BattleTests
         Assert.Equal(9f, StageGroup(10).camera_size);
         Assert.True(CanvasAutoSetResolution.CameraRatio > 0);
         Assert.Equal(StageGroup(10).camera_size * CanvasAutoSetResolution.CameraRatio, Camera.main.orthographicSize, 3);
+
+        // A stage's start offers a reward box at the table's chance (20 %).
+        Assert.True(Play(() => Field<RandomTableTargetData>(UIManager.Instance.GetUI(UIType.kGame), "m_rewardBoxReward") != null, 60f));
     }
 
     [Fact]

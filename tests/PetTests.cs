@@ -174,6 +174,9 @@ public class PetTests
     {
         start();
         reward(CostType.kCrystal, 100);
+        reward(CostType.kGold, 1e6);
+        click("UIGame.TabOnSound 0");
+        click("UICharacterEquipmentView.LevelUp_Weapon_1");
         click("UIGame.OnClickOpenCharacterButton");
         click("UIUserInformationPopup.OnClickChangeButton");
         click("UIChangeCharacterPopup.OnClickCharacterPortraitButton 1");
@@ -186,6 +189,8 @@ public class PetTests
         Assert.Equal(300002UL, User.playerPartyData.PartyMembers[DungeonType.kNormal].creatureIds[0]);
         Assert.Equal(300002UL, ClientSaveData.LoadPlayerPartyData().PartyMembers[DungeonType.kPet].creatureIds[0]);
         Assert.Equal(300002, ClientSaveData.LoadCurrentCharacter(0));
+        // The new character has no equipment of its own: its attack is the table's, not the first one's weapon's.
+        Assert.Equal(LogicDataManager.Instance.CharacterDataStorage.CharacterDataDict[300002].attack.ToString(), User.userPlayer.GetCharacter().Stat.GetCurrentStat(CreatureStatType.Attack).ToString());
         Assert.Null(Host.Find("UIChangeCharacterPopup"));
     }
 

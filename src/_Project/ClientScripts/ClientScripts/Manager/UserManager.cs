@@ -693,10 +693,18 @@ public class UserManager : TMonoSingleton<UserManager> {
             {
                 userPlayer.ChangeEquipment(EquipmentType.kWeapon, new Equipment(EquipmentType.kWeapon, hero.data.symbol, hero.weaponLevel));
             }
+            else
+            {
+                userPlayer.ClearCurrentEquipment(EquipmentType.kWeapon);
+            }
 
             if (hero.armorLevel > 0)
             {
                 userPlayer.ChangeEquipment(EquipmentType.kArmor, new Equipment(EquipmentType.kArmor, hero.data.symbol, hero.armorLevel));
+            }
+            else
+            {
+                userPlayer.ClearCurrentEquipment(EquipmentType.kArmor);
             }
 
             // Passive Parsing

@@ -261,9 +261,13 @@ public class PetTests
         double keys = cost(CostType.kGoldenKey);
         openDetail(pet);
         click("UIPetDetailView.levelUpSelected");
+        double beforeTen = cost(CostType.kGoldenKey);
         click("UIPetDetailView.levelUpSelected_10");
         Assert.Equal(12, pet.level);
         Assert.True(cost(CostType.kGoldenKey) < keys);
+        // +Lv.10 from level 2 charges the ten +Lv.1 prices of levels 2 to 11: levelup_cost x (levelup_cost_add/100)^(level-1).
+        PetGradeData grade = pet.data.gradeData[pet.grade];
+        Assert.Equal(Math.Round(Enumerable.Range(2, 10).Sum(level => grade.levelup_cost * Math.Pow(grade.levelup_cost_add * 0.01, level - 1)), MidpointRounding.AwayFromZero), beforeTen - cost(CostType.kGoldenKey));
         Assert.Equal(12, savedPet(pet).petLevel);
     }
 

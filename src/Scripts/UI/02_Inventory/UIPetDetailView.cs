@@ -156,7 +156,7 @@ public class UIPetDetailView : MonoBehaviour
                 int maxLevel = pet.level + maxLevelUpValue;
 
                 cost = 0;
-                for (int i = pet.level + 1; i <= maxLevel; ++i)
+                for (int i = pet.level; i < maxLevel; ++i)
                     cost += gradeData.levelup_cost * System.Math.Pow((gradeData.levelup_cost_add * 0.01), i - 1);
 
                 cost = TMonoSingleton<UserManager>.Instance.userPlayer.CalculateLevelUpPetCost(symbol, cost);
@@ -179,7 +179,7 @@ public class UIPetDetailView : MonoBehaviour
                 maxLevel = pet.level + maxLevelUpValue;
 
                 cost = 0;
-                for (int i = pet.level + 1; i <= maxLevel; ++i)
+                for (int i = pet.level; i < maxLevel; ++i)
                     cost += gradeData.levelup_cost * System.Math.Pow((gradeData.levelup_cost_add * 0.01), i - 1);
 
                 cost = TMonoSingleton<UserManager>.Instance.userPlayer.CalculateLevelUpPetCost(symbol, cost);
@@ -535,7 +535,7 @@ public class UIPetDetailView : MonoBehaviour
 
         CostType costType = (CostType)gradeData.levelup_cost_type;
         double cost = 0;
-        for (int i = m_pet.level + 1; i <= maxLevel; ++i)
+        for (int i = m_pet.level; i < maxLevel; ++i)
             cost += gradeData.levelup_cost * System.Math.Pow((gradeData.levelup_cost_add * 0.01), i - 1);
 
         cost = TMonoSingleton<UserManager>.Instance.userPlayer.CalculateLevelUpPetCost(symboltype, cost);
@@ -579,7 +579,7 @@ public class UIPetDetailView : MonoBehaviour
 
         CostType costType = (CostType)gradeData.levelup_cost_type;
         double cost = 0;
-        for (int i = m_pet.level + 1; i <= maxLevel; ++i)
+        for (int i = m_pet.level; i < maxLevel; ++i)
             cost += gradeData.levelup_cost * System.Math.Pow((gradeData.levelup_cost_add * 0.01), i - 1);
 
         cost = TMonoSingleton<UserManager>.Instance.userPlayer.CalculateLevelUpPetCost(symboltype, cost);

@@ -436,6 +436,13 @@ public class BattleTests
         Assert.Equal(Data.StringBagStorage.GetString(userWiped ? "popup_desc_petwardefeat" : "popup_desc_petwarvictory"), result);
         DSClientData.PetWarOpponentListData opponents = ClientSaveData.LoadPetWarOpponentListData();
         Assert.Equal(userWiped ? MatchingResultType.LoseOrDraw : MatchingResultType.Win, opponents.foughtFlagList[0]);
+
+        // Leaving goes back to the normal dungeon with no error logged (its hidden renderer fades without a coroutine).
+        int errors = Debug.ErrorCount;
+        Click("UIPetWarResultPopup.OkayButtonClicked");
+        Click("UICompetitionView.OnClickPetDungeonForceOutDungeonButton");
+        Assert.True(Play(() => DungeonManager.Instance.GetCurrentDungeon() is DungeonNormal normal && normal.GetState() == DungeonState.kPlay, 20f));
+        Assert.Equal(errors, Debug.ErrorCount);
     }
 
     [Fact]

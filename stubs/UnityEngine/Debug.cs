@@ -14,6 +14,9 @@ namespace UnityEngine
         // Exceptions logged so far (the engine logs exceptions from the game's callbacks instead of throwing).
         public static int ExceptionCount { get; private set; }
 
+        // Errors logged so far.
+        public static int ErrorCount { get; private set; }
+
         public static void Log(object message)
         {
             if (s_verbose) Console.Error.WriteLine(message);
@@ -26,6 +29,7 @@ namespace UnityEngine
 
         public static void LogError(object message)
         {
+            ErrorCount++;
             Report("Error: " + message, "Error: " + message);
         }
 

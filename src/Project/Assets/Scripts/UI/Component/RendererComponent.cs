@@ -35,7 +35,7 @@ public class RendererComponent : MonoBehaviour{
 		m_spriteFadeOut.enabled = false;
 		m_spriteFadeIn.enabled = false;
 
-        if (gameObject.activeSelf)
+        if (gameObject.activeInHierarchy)
         {
 			StartCoroutine("fadeIn", taskDone);
 		}
@@ -81,7 +81,7 @@ public class RendererComponent : MonoBehaviour{
 		m_spriteFadeIn.enabled = false;
 		m_spriteFadeOut.enabled = false;
 
-        if (gameObject.activeSelf)
+        if (gameObject.activeInHierarchy)
         {
             if (taskDone == null)
             {

@@ -380,6 +380,7 @@ public class BattleTests
         Click("UIGame.TabOnSound 4");
         Click("UICompetitionView.OnClickMonsterAttackButton");
         Assert.True(Play(() => Host.Find("UICompetitionMonsterAttackView") != null, 5f));
+        Assert.DoesNotContain("{", Host.Screen()); // today's buff shows its number
         Click("UICompetitionView.OnClickJoinButton");
         Click("UISpecialDungeonPartyInfoPopup.CancelButtonClicked");
         Assert.True(Play(() => DungeonManager.Instance.GetCurrentDungeon() is DungeonMonsterAttack attack && attack.GetState() == DungeonState.kPlay, 5f));

@@ -187,6 +187,8 @@ public class StoreTests
     {
         OpenStore("Crystal", UIMainStoreView.TabType.Crystal);
         UICrystalStoreCell cell = UnityEngine.Object.FindObjectsOfType<UICrystalStoreCell>().First(c => CellText(c, "m_textAmount") == "110");
+        // The store has no catalogue: the cell shows the price of the game's table.
+        Assert.Equal(LogicDataManager.Instance.StoreIAPDataStorage.StoreIAPDataDict[LogicDataManager.Instance.StoreProductDataStorage.StoreProductDataDict[4001].cost_value].price_kr, CellText(cell, "m_textButton"));
         Purchase(cell.OnClickPurchaseButton);
         Assert.Equal(0, Posts());
         Assert.False(UIIndicator.IsEnable());

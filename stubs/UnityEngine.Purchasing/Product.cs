@@ -20,7 +20,7 @@ namespace UnityEngine.Purchasing
         public ProductType type { get; }
     }
 
-    // The store stand-in has no catalogue: no price, no currency.
+    // What the store told of a product it sold; the stand-in has no catalogue, so no price and no currency.
     public class ProductMetadata
     {
         public string localizedPriceString { get; } = string.Empty;
@@ -36,7 +36,8 @@ namespace UnityEngine.Purchasing
         }
 
         public ProductDefinition definition { get; }
-        public ProductMetadata metadata { get; } = new ProductMetadata();
+        // None until the store has sold the product; until then the game shows the price of its own table.
+        public ProductMetadata metadata { get; internal set; }
         public bool availableToPurchase => true;
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }

@@ -88,6 +88,7 @@ namespace UnityEngine.Purchasing
                     return;
                 }
                 product.receipt = receipt;
+                product.metadata = new ProductMetadata();
                 product.transactionID = Guid.NewGuid().ToString("N");
                 m_listener.ProcessPurchase(new PurchaseEventArgs(product));
             });

@@ -158,6 +158,7 @@ public class Passive {
     }
 
     public void ClearLevel() {
+        EndPassive();
         level = 0;
         update();
     }

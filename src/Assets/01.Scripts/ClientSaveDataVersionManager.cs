@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 
@@ -68,7 +69,28 @@ public class ClientSaveDataVersionManager
 {
     public const int CurrentVersion = 5;
 
-    static BinaryFormatter bf = new BinaryFormatter();
+    static BinaryFormatter bf = new BinaryFormatter { Binder = new ClientDataBinder() };
+
+    private sealed class ClientDataBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type != null && isClientDataType(type))
+                return type;
+
+            throw new SerializationException("Unexpected type: " + typeName);
+        }
+
+        private static bool isClientDataType(Type type)
+        {
+            if (type.IsArray)
+                return isClientDataType(type.GetElementType());
+            if (type.IsGenericType)
+                return type.Namespace == "System.Collections.Generic" && Array.TrueForAll(type.GetGenericArguments(), isClientDataType);
+            return type.Assembly == typeof(ClientData).Assembly || type.IsPrimitive || type == typeof(string) || type == typeof(DateTime);
+        }
+    }
 
     private static Func<string, ClientData>[] m_dataVersionconverter =
     {

@@ -80,6 +80,7 @@ public class UIPetParty : MonoBehaviour
     {
         m_dungeonType = dungeonType;
         m_disableSymbols = new List<int>();
+        m_unusableSymbol = 0;
         if(dungeonType != DungeonType.kNormal)
         {
             foreach(var item in TMonoSingleton<LogicDataManager>.Instance.BattleTotalListDataStorage.BattleTotalListDataList)

@@ -95,7 +95,7 @@ public class UITreasureStoreCell : MonoBehaviour
                 m_textFreeButton.text = TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("ui_button_freegacha");
             }
 
-            m_freeButton.interactable = m_shouldUpdatingFreeTimer;
+            m_freeButton.interactable = !m_shouldUpdatingFreeTimer;
         }
     }
 

@@ -284,6 +284,7 @@ public class AssetBundleDownLoader : TMonoSingleton<AssetBundleDownLoader>
     {
         m_serverBundle.Unload(true);
         m_serverBundle = null;
+        UnloadAllBundles();
         m_bundleStorage = new Dictionary<string, AssetBundle>();
     }
 

@@ -94,6 +94,8 @@ public class UIPurchaseHealthBuffPopup : UIPopupBase
         var storeProductData = TMonoSingleton<LogicDataManager>.Instance.StoreProductDataStorage.StoreProductDataDict[m_productId_1];        // 상품별 데이터
         var storeProductInfo = m_normalStoreInfo.products.Find(x => x.storeProductDataId == m_productId_1);                                //상품별 유저 정보
 
+        if (storeProductInfo == null) return;
+
         if (storeProductData.stock != 0 && storeProductInfo.soldCount >= storeProductData.stock)
         {
             TMonoSingleton<UIManager>.Instance.PopupController.DisplayAlertPopup(TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_information"), TMonoSingleton<LogicDataManager>.Instance.StringBagStorage.GetString("popup_desc_cannotpurchasemore"), null);

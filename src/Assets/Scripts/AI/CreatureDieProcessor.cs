@@ -13,16 +13,16 @@ public class CreatureDieProcessor : IStateProcessor {
 	}
 
 	public void Begin() {
-		m_isRevived = false;
 		m_dungeon = DungeonManager.Instance.GetCurrentDungeon ();
 		float length = m_parent.GetRenderer ().GetLenth (CreatureAnimationType.kDie) / GameConstant.DieAnimationSpeed;
 		m_parent.GetRenderer ().Play (CreatureAnimationType.kDie, true, GameConstant.DieAnimationSpeed);
 		if (m_updateTimer.IsRun) {
 			m_updateTimer.ForceFinish ();
 		}
+		m_isRevived = false;
 		m_parent.RemoveSymbolMarkUI ();
 		m_updateTimer.Start (length, delegate {
-			if (m_parent != null) {
+			if (m_parent != null && !m_isRevived) {
 				m_parent.Dispose ();
 				m_parent.SendDiedEvent ();
 				m_parent.RemoveHealthSlider ();

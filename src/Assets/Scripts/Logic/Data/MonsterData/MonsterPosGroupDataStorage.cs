@@ -63,7 +63,9 @@ public class MonsterPosGroupDataStorage : LogicDataStorageBase
             LogicDataManager.Instance.MonsterPosGroupDataStorage.DungeonTypeMonsterPosGroupDataDict[dungeonType];
         for (int i = 2; i <= level; i++)
         {
-            var maxPosLevel = Math.Min(level, dungeonPosDataList[dataIndex].last_stage_id);
+            var maxPosLevel = dataIndex + 1 < dungeonPosDataList.Count
+                ? Math.Min(level, dungeonPosDataList[dataIndex].last_stage_id)
+                : level;
 
             atk *= Math.Pow(dungeonPosDataList[dataIndex].monster_atk_add, maxPosLevel - (i - 1));
             hp *= Math.Pow(dungeonPosDataList[dataIndex].monster_hp_add, maxPosLevel - (i - 1));

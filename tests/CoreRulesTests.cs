@@ -38,5 +38,6 @@ public class CoreRulesTests
         Assert.Equal(new DateTime(2026, 12, 9, 15, 0, 0), TimeUtility.CalculateLastHourResetTime(now, 0, 9));
         Assert.Equal(new DateTime(2026, 12, 7, 0, 0, 0), TimeUtility.CalculateLastWeeklyResetTime(now, (int)DayOfWeek.Monday, 0, 0));
         Assert.Equal(new DateTime(2026, 12, 1, 0, 0, 0), TimeUtility.CalculateLastMonthDayResetTime(now, 1));
+        Assert.Equal(new DateTime(2026, 3, 31, 0, 0, 0), TimeUtility.CalculateLastMonthDayResetTime(new DateTime(2026, 4, 15), -1));
     }
 }

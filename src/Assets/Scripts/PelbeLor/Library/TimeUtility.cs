@@ -60,6 +60,10 @@ namespace PelbeLor.Library {
 			} else { // -
 				int beforeDay = -resetDay - 1;
 				resultTime = new DateTime(referenceTime.Year, referenceTime.Month, DateTime.DaysInMonth(referenceTime.Year, referenceTime.Month) - beforeDay, resetHourInDay, 0, 0, DateTimeKind.Utc);
+				if (resultTime > referenceTime) {
+					DateTime prevMonth = referenceTime.AddMonths(-1);
+					resultTime = new DateTime(prevMonth.Year, prevMonth.Month, DateTime.DaysInMonth(prevMonth.Year, prevMonth.Month) - beforeDay, resetHourInDay, 0, 0, DateTimeKind.Utc);
+				}
 			}
 
 			// 만일 이 시간이 기준 시간보다 뒤라면 저번달로 되돌려야 한다.

@@ -121,18 +121,20 @@ public class SoundPlayer : MonoBehaviour {
 	public void Play(AudioClip clip, string key, float pitch, float volume, bool loop, bool reset, float delay) {
 		AudioSource audioSource = getFreeAudioSource ();
 		bool shouldPlay = reset || audioSource.clip != clip;
+		setAudioSource (audioSource, pitch, volume, loop);
+		if (null != key) {
+			if (m_audioSourceDic.ContainsKey (key)) {
+				if (m_audioSourceDic [key] != audioSource) {
+					m_audioSourceDic [key].Stop ();
+				}
+				m_audioSourceDic.Remove (key);
+				m_audioSourceDic.Add (key, audioSource);
+			} else {
+				m_audioSourceDic.Add (key, audioSource);
+			}
+		}
 		if (shouldPlay) {
 			audioSource.clip = clip;
-			setAudioSource (audioSource, pitch, volume, loop);
-			if (null != key) {
-				if (m_audioSourceDic.ContainsKey (key)) {
-					m_audioSourceDic [key].Stop ();
-					m_audioSourceDic.Remove (key);
-					m_audioSourceDic.Add (key, audioSource);
-				} else {
-					m_audioSourceDic.Add (key, audioSource);
-				}
-			}
 			if (delay != 0) {
 				audioSource.PlayDelayed (delay);
 			} else {

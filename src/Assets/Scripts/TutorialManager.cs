@@ -99,7 +99,7 @@ public class TutorialManager : PelbeLor.Library.TMonoSingleton<TutorialManager>
     // 조건의 type과 type_id에 일치하는 컨텐츠 값
 	public void CheckTutorialOpenCount(TutorialOpenCondition condition, int count)
 	{
-		if (tutorialDataDict[condition].ContainsKey(count) && !ClientSaveData.CheckTutorial(tutorialDataDict[condition][count][0].id))
+		if (tutorialDataDict[condition].ContainsKey(count) && !ClientSaveData.CheckTutorial(tutorialDataDict[condition][count][0].id) && !displayingTutorialPopups.Contains(tutorialDataDict[condition][count]))
 		{
 			displayingTutorialPopups.Add(tutorialDataDict[condition][count]);
 			StopCoroutine("displayTutorialPopup");

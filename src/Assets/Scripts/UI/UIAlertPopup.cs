@@ -143,13 +143,14 @@ public class UIAlertPopup : UIPopupBase
 
 	IEnumerator autoClose ()
 	{
+		m_autoCloseDelay = 10f;
 		while(m_autoCloseDelay > 0f)
 		{
 			m_textOkayButton.text = string.Format("{0}\n({1})", LogicDataManager.Instance.StringBagStorage.GetString("button_ok"), m_autoCloseDelay.ToString("n0"));
 
 			yield return null;
 
-			m_autoCloseDelay -= Time.deltaTime / Time.timeScale;
+			m_autoCloseDelay -= Time.unscaledDeltaTime;
 		}
 		
 		buttonClickEvent((int)ButtonType.kCancel, true);

@@ -33,6 +33,7 @@ public class UIActiveSkill : MonoBehaviour
     {
         m_skill = skill;
         m_subSkill = subSkill;
+        m_checkCooltime = false;
 
         if (skill != null)
         {

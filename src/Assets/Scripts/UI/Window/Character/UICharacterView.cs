@@ -294,7 +294,7 @@ public class UICharacterView : MonoBehaviour
 
         var characterLevelDict = TMonoSingleton<LogicDataManager>.Instance.CharacterLevelDataStorage.CharacterLevelDataDict;
         var lastLevel = m_currentHero.level + addLevel;
-        var levelUpCostType = (CostType)characterLevelDict[m_currentHero.level].levelup_cost_type;
+        var levelUpCostType = (CostType)characterLevelDict[m_currentHero.level + 1].levelup_cost_type;
         var levelUpCost = 0d;
         for (var i = m_currentHero.level + 1; i <= lastLevel; i++)
             levelUpCost += characterLevelDict[i].levelup_cost;

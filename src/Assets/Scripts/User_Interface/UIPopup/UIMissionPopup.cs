@@ -268,6 +268,11 @@ public class UIMissionPopup : UIPopupBase
 
 				bool canReceive1 = count1 >= 1;
 				bool canReceive2 = count2 >= 1;
+				if(canReceive1 && canReceive2 && ClientSaveData.CheckMissionRewardReceived(mission1.id) && ClientSaveData.CheckMissionRewardReceived(mission2.id))
+				{
+					return mission1.id.CompareTo(mission2.id);
+				}
+
 				if(canReceive1 && ClientSaveData.CheckMissionRewardReceived(mission1.id))
                 {
 					return 1;

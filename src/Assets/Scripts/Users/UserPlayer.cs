@@ -154,13 +154,13 @@ public class UserPlayer : Player {
 		Equipment weapon = this.userEquipment.equipments[EquipmentType.kWeapon];
 		if(weapon != null)
 		{
-			GetCharacter().Stat.RemoveEquipmentStat(CreatureStatType.Attack, weapon.statValue);
+			GetCharacter().Stat.AddEquipmentStat(CreatureStatType.Attack, weapon.statValue);
 		}
 
 		Equipment armor = this.userEquipment.equipments[EquipmentType.kArmor];
 		if(armor != null)
 		{
-			GetCharacter().Stat.RemoveEquipmentStat (CreatureStatType.MaxHealth, armor.statValue);
+			GetCharacter().Stat.AddEquipmentStat(CreatureStatType.MaxHealth, armor.statValue);
 		}
 	}
 

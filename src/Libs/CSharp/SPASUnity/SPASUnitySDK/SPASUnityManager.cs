@@ -89,6 +89,11 @@ namespace SPASUnity
             return this.m_isEnableService;
         }
 
+        public bool IsStartingService()
+        {
+            return this.m_isStartingService;
+        }
+
         public void ServiceStatus(MarketType marketType, Action<ServiceStatusInfo> OnSuccessed, Action<RequestErrorType> OnFailed)
         {
             this.request<ServiceStatusRequest, ServiceStatusInfo>(new ServiceStatusRequest { MarketType = marketType }, OnSuccessed, OnFailed, false);

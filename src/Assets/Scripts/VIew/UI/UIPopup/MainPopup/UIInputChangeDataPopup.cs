@@ -53,7 +53,10 @@ public class UIInputChangeDataPopup : UIPopupBase
             PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.StartService();
             yield return new WaitForSeconds(1.0f);
             UIIndicator.Display(false, true);
-            StartCoroutine(okayRoutine(key));
+            if (PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.IsEnableService() || PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.IsStartingService())
+            {
+                StartCoroutine(okayRoutine(key));
+            }
         }
     }
 

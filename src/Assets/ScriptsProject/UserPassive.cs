@@ -465,7 +465,7 @@ public class UserPassive : IPassiveOwner
 
         for (int i = 0; i < passives.Count; i++)
         {
-            passives[i].AddConditionCount(m_ownerPassiveList[PassiveOwnerType.kCharacter].Count);
+            passives[i].AddConditionCount(m_ownerPassiveList[PassiveOwnerType.kCharacter].FindAll((Passive x) => x.level > 0).Count);
         }
     }
 

@@ -126,6 +126,11 @@ namespace UnityEngine
             Coroutine.Stop(this, c => c.m_methodName == methodName);
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            Coroutine.Stop(this, c => c == routine);
+        }
+
         public void StopAllCoroutines()
         {
             Coroutine.Stop(this, c => true);

@@ -15,6 +15,7 @@ public class SceneManager : TMonoSingleton<SceneManager>
     private Action m_loadedCallback;
     private DateTime time;
     private SceneTransition m_sceneTransition;
+    private Coroutine m_changeSceneCoroutine;
 
     public override void Initialize()
     {
@@ -42,6 +43,10 @@ public class SceneManager : TMonoSingleton<SceneManager>
         {
             if (isForce == true)
             {
+                if (null != m_changeSceneCoroutine)
+                {
+                    StopCoroutine(m_changeSceneCoroutine);
+                }
                 if (null != m_sceneTransition)
                 {
                     m_sceneTransition.DestroyObject();
@@ -55,7 +60,7 @@ public class SceneManager : TMonoSingleton<SceneManager>
 
         time = TMonoSingleton<ClientTimeManager>.Instance.UtcTime;
 
-        StartCoroutine(ChangeSceneCoroutine(scene, sceneDisplayed, loadedCallback, isForce, animationType));
+        m_changeSceneCoroutine = StartCoroutine(ChangeSceneCoroutine(scene, sceneDisplayed, loadedCallback, isForce, animationType));
     }
     
     private IEnumerator ChangeSceneCoroutine(SceneType scene, Action sceneDisplayed, Action loadedCallback, bool isForce, SceneTransitionAnimationType animationType)

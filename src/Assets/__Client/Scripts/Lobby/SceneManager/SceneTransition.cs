@@ -98,6 +98,9 @@ public abstract class SceneTransition : MonoBehaviour
 
     public void SceneLoaded()
     {
-        MasterObject.SendMessage("SceneLoaded");
+        if (null != MasterObject)
+        {
+            MasterObject.SendMessage("SceneLoaded");
+        }
     }
 }

@@ -90,7 +90,7 @@ public class NetworkConfigData
 
         // 버전별 상태값
         ServerConfigData config = GetConfig(version);
-        if (config.status != null)
+        if (config != null && config.status != null)
         {
             return config.status.state;
         }
@@ -108,7 +108,7 @@ public class NetworkConfigData
 
         // 버전별 공지
         ServerConfigData config = GetConfig(version);
-        if (config.status != null && config.status.notice != string.Empty)
+        if (config != null && config.status != null && config.status.notice != string.Empty)
         {
             return config.status.notice;
         }

@@ -14,7 +14,7 @@ public class BadWordFilter
     {
         m_stringBuilder = new StringBuilder();
         m_replaceString = replaceString;
-        m_regex = new Regex(string.Join("|", prohibitableWords), RegexOptions.IgnoreCase | RegexOptions.IgnorePatternWhitespace);
+        m_regex = new Regex(string.Join("|", System.Array.ConvertAll<string, string>(prohibitableWords, Regex.Escape)), RegexOptions.IgnoreCase | RegexOptions.IgnorePatternWhitespace);
         m_matchEvalueator = replaceProhibitableWordString;
     }
 

@@ -212,9 +212,10 @@ public abstract class AbstractReuseScrollViewHelper {
         StopScrollView();
 
         for (int i = m_lastIndex; i > m_lastIndex - m_cellObjects.Count; i--) {
-            SetCellPos(m_cellObjects[i].transform, -i * m_cellInterval);
-            SendCellIndexChangedEvent(i, m_cellObjects[i]);
-            m_cellObjects[i].name = i.ToString();
+            int listIndex = i - (m_lastIndex - (m_cellObjects.Count - 1));
+            SetCellPos(m_cellObjects[listIndex].transform, GetDirectionValue() * (i * m_cellInterval));
+            SendCellIndexChangedEvent(i, m_cellObjects[listIndex]);
+            m_cellObjects[listIndex].name = i.ToString();
         }
         updateLastIndexValue();
     }
@@ -228,7 +229,7 @@ public abstract class AbstractReuseScrollViewHelper {
         StopScrollView();
 
         for (int i = 0; i < m_cellObjects.Count; i++) {
-            SetCellPos(m_cellObjects[i].transform, -i * m_cellInterval);
+            SetCellPos(m_cellObjects[i].transform, GetDirectionValue() * (i * m_cellInterval));
             SendCellIndexChangedEvent(i, m_cellObjects[i]);
             m_cellObjects[i].name = i.ToString();
         }

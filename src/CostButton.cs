@@ -134,7 +134,7 @@ public class CostButton : MonoBehaviour
         float delay = m_autoDisableDelay;
         while (delay > 0)
         {
-            delay -= Time.deltaTime / Time.timeScale;
+            delay -= Time.unscaledDeltaTime;
             yield return null;
         }
 

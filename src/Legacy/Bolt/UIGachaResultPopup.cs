@@ -35,6 +35,7 @@ public class UIGachaResultPopup : UIPopupBase {
     public void DrawPopup(List<Pet> pets, int summonId, Action<int> retry) {
         CommonLogic.Shuffle(pets);
         m_pets = pets;
+        m_highGrade = 0;
         m_retryButton.gameObject.SetActive(false);
         StoreSummonData storeSummonData = TMonoSingleton<LogicDataManager>.Instance.StoreSummonDataStorage.StoreSummonDataDict[summonId];
         if (storeSummonData.free_able != 1) {
@@ -122,6 +123,7 @@ public class UIGachaResultPopup : UIPopupBase {
     public void DrawPopup(List<Pet> pets, Pet egg, Action<Pet> reIncubation) {
         CommonLogic.Shuffle(pets);
         m_pets = pets;
+        m_highGrade = 0;
         m_reIncubation = reIncubation;
         m_egg = egg;
         m_costButton.gameObject.SetActive(false);
@@ -196,6 +198,7 @@ public class UIGachaResultPopup : UIPopupBase {
     public void DrawPopup(List<Treasure> treasures, int summonId, Action<int> retry) {
         CommonLogic.Shuffle(treasures);
         m_treasures = treasures;
+        m_highGrade = 0;
         m_retryButton.gameObject.SetActive(false);
         StoreSummonData storeSummonData = TMonoSingleton<LogicDataManager>.Instance.StoreSummonDataStorage.StoreSummonDataDict[summonId];
         m_costButton.SetCost((CostType)storeSummonData.cost_type, storeSummonData.cost_value);

@@ -3,6 +3,7 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 public class PList : Dictionary<string, object>
 {
@@ -81,8 +82,8 @@ public class PList : Dictionary<string, object>
             case "integer":
             case "int": return val.Value != null && val.Value != string.Empty ? int.Parse(val.Value) : 0;
             case "real":
-            case "float": return val.Value != null && val.Value != string.Empty ? float.Parse(val.Value) : 0.0f;
-            case "double": return val.Value != null && val.Value != string.Empty ? double.Parse(val.Value) : 0.0;
+            case "float": return val.Value != null && val.Value != string.Empty ? float.Parse(val.Value, CultureInfo.InvariantCulture) : 0.0f;
+            case "double": return val.Value != null && val.Value != string.Empty ? double.Parse(val.Value, CultureInfo.InvariantCulture) : 0.0;
             case "true": return true;
             case "false": return false;
             case "dict":

@@ -52,7 +52,7 @@ public class UIPetDetailView : MonoBehaviour
     private void passiveStatusChangedAboutPetStats()
     {
         if (m_pet != null)
-            setPet(m_pet);
+            SetPet(m_pet, false);
     }
 
     //켬 끔
@@ -372,6 +372,9 @@ public class UIPetDetailView : MonoBehaviour
                 }
                 else
                 {
+                    if (passives[i].conditionType != PassiveConditionType.kNone && !passives[i].InAction)
+                        continue;
+
                     if (passives[i].optionType == PassiveOptionType.kAddRateValue)
                         rateValue += passives[i].option;
                     else if (passives[i].optionType == PassiveOptionType.kAddValue)

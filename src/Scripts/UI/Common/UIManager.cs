@@ -343,7 +343,7 @@ public class UIManager : TMonoSingleton<UIManager>
     private void autoDisplayOpenedBeforeUI(int index)
     {
         UIHistoryData history = m_currentOpenedUIHistories[index];
-        if (true == history.overBeforeUI && index > 1)
+        if (true == history.overBeforeUI && index > 0)
         {
             autoDisplayOpenedBeforeUI(index - 1);
         }

@@ -264,7 +264,7 @@ public class Pet : IPassiveOwner
 
         if (StatLevelUpEvent != null)
         {
-            StatLevelUpEvent(level);
+            StatLevelUpEvent(statLevel);
         }
     }
 

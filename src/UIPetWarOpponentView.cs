@@ -123,6 +123,12 @@ public class UIPetWarOpponentView : MonoBehaviour
             var rewardScoreMin = TMonoSingleton<LogicDataManager>.Instance.GlobalValueDataStorage.GlobalValueData.pvp_score_victory_min;
             var scoreDelta = TMonoSingleton<LogicDataManager>.Instance.GlobalValueDataStorage.GlobalValueData.pvp_score_victory_range;
 
+            if (m_matchData == null)
+            {
+                m_textRewardScore.text = "-";
+                return;
+            }
+
             double atkApplyScore = (m_matchData.score - pvpDefaultScore) / (double)scoreDelta;
             atkApplyScore = System.Math.Min(atkApplyScore, addPersentMax);
             double rewardScore = atkDefVictoryScore + (long)atkApplyScore;

@@ -112,6 +112,9 @@ public class UITutorialPopup : UIPopupBase
     /// </summary>
     public void CancelButtonClicked()
     {
+        Time.timeScale = ClientTimeManager.Instance.TimeScale;
+        ClientTimeManager.Instance.UpdateFrameTarget();
+
         buttonClickEvent((int)ButtonType.kCancel, true);
     }
 

@@ -273,6 +273,11 @@ public class SystemTests
         TutorialManager.Instance.CheckTutorialOpenCount(TutorialManager.TutorialOpenCondition.kNormalDungeonStageClear, 2);
         PlayerLoop.RunFrames(3);
         Assert.Null(Host.Find("UITutorialPopup"));
+
+        TutorialManager.Instance.CheckTutorialOpenCount(TutorialManager.TutorialOpenCondition.kPurchaseFirstPet, 1);
+        Assert.Equal(0f, Time.timeScale);
+        StartTests.When("UITutorialPopup", "click UITutorialPopup.CancelButtonClicked");
+        Assert.True(Time.timeScale > 0f);
     }
 
     [Fact]

@@ -378,7 +378,8 @@ public abstract class Creature : IStatable<CreatureState>, IDisposable, IPassive
 				}
 				else
 				{
-					m_appliedEffects[effectType].effect.OffAndSetParent();
+					if (null != m_appliedEffects[effectType].effect)
+						m_appliedEffects[effectType].effect.OffAndSetParent();
 					m_appliedEffects.Remove(effectType);
 				}
 			}
@@ -438,8 +439,11 @@ public abstract class Creature : IStatable<CreatureState>, IDisposable, IPassive
             if (null != GetRenderer().GetRootObject())
             {
                 m_dungeonTimeBuffEffect = TMonoSingleton<EffectManager>.Instance.GetEffect(EffectType.AttackBuff_effect);
-                m_dungeonTimeBuffEffect.transform.SetParent(GetRenderer().GetTransform());
-                m_dungeonTimeBuffEffect.transform.localPosition = Vector3.zero;
+                if (null != m_dungeonTimeBuffEffect)
+                {
+                    m_dungeonTimeBuffEffect.transform.SetParent(GetRenderer().GetTransform());
+                    m_dungeonTimeBuffEffect.transform.localPosition = Vector3.zero;
+                }
             }
         }
     }
@@ -449,6 +453,7 @@ public abstract class Creature : IStatable<CreatureState>, IDisposable, IPassive
         if (null != m_dungeonTimeBuffEffect)
         {
             m_dungeonTimeBuffEffect.OffAndSetParent();
+            m_dungeonTimeBuffEffect = null;
         }
     }
 

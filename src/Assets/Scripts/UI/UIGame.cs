@@ -1187,7 +1187,10 @@ public class UIGame : UIBase
             PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.StartService();
             yield return new WaitForSeconds(1);
             UIIndicator.Display(false, true);
-            StartCoroutine(checkNewPostAndOpen());
+            if (PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.IsEnableService() || PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.IsStartingService())
+            {
+                StartCoroutine(checkNewPostAndOpen());
+            }
         }
     }
     

@@ -137,7 +137,10 @@ public class UIChangeData : UIBase
             PelbeLor.Library.TMonoSingleton<SPASUnityManager>.Instance.StartService();
             yield return new WaitForSeconds(1.0f);
             UIIndicator.Display(false);
-            StartCoroutine(cancelRoutine(key));
+            if (PelbeLor.Library.TMonoSingleton<SPASUnityManager>.Instance.IsEnableService() || PelbeLor.Library.TMonoSingleton<SPASUnityManager>.Instance.IsStartingService())
+            {
+                StartCoroutine(cancelRoutine(key));
+            }
         }
     }
 

@@ -101,7 +101,10 @@ public class UIInputCouponPopup : UIPopupBase
             PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.StartService();
             yield return new WaitForSeconds(1.0f);
             UIIndicator.Display(false, true);
-            StartCoroutine(useCoupon(key));
+            if (PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.IsEnableService() || PelbeLor.Library.TMonoSingleton<SPASUnity.SPASUnityManager>.Instance.IsStartingService())
+            {
+                StartCoroutine(useCoupon(key));
+            }
         }
     }
 

@@ -85,6 +85,7 @@ public class UIPurchaseAttackBuffPopup : UIPopupBase
         SoundManager.Instance.PlaySFX(DSAudioClipBox.GetAudioClip(AudioClipType.bt_activeSkill));
         StoreProductData data = LogicDataManager.Instance.StoreProductDataStorage.StoreProductDataDict[m_productId_1];
         StoreProductInfo info = m_normalStoreInfo.products.Find(x => x.storeProductDataId == m_productId_1);
+        if (info == null) return;
 
         if (data.stock != 0 && info.soldCount >= data.stock)
         {

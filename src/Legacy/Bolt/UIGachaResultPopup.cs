@@ -267,7 +267,7 @@ public class UIGachaResultPopup : UIPopupBase {
         float delay = m_effectPlayTime;
 
         while (delay > 0.0f) {
-            delay -= (Time.deltaTime / Time.timeScale);
+            delay -= Time.unscaledDeltaTime;
             yield return null;
         }
         m_objectSkipButton.gameObject.SetActive(false);
@@ -275,7 +275,7 @@ public class UIGachaResultPopup : UIPopupBase {
 
         delay = m_effectOffTime - m_effectPlayTime;
         while (delay > 0.0f) {
-            delay -= (Time.deltaTime / Time.timeScale);
+            delay -= Time.unscaledDeltaTime;
             yield return null;
         }
         if (m_highGrade >= 4) {

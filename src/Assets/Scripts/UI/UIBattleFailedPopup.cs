@@ -60,7 +60,7 @@ public class UIBattleFailedPopup : UIPopupBase
 		{
 			m_textTimer.text = string.Format("({0}{1})", m_closeDelay.ToString("n0"), LogicDataManager.Instance.StringBagStorage.GetString("ui_seconds"));
 			
-			m_closeDelay -= Time.deltaTime / Time.timeScale;
+			m_closeDelay -= Time.unscaledDeltaTime;
 			
 			yield return null;
 			

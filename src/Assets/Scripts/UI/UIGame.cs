@@ -1386,7 +1386,7 @@ public class UIGame : UIBase
             
             while (currentPos.x > goalPosX)
             {
-                currentPos.x -= (Time.deltaTime / Time.timeScale) * 150;
+                currentPos.x -= Time.unscaledDeltaTime * 150;
                 m_textTooltip.rectTransform.anchoredPosition = currentPos;
                 yield return null;
             }
@@ -1399,7 +1399,7 @@ public class UIGame : UIBase
             Color currentColor = m_textTooltip.color;
             while (currentColor.a > 0)
             {
-                currentColor.a -= (Time.deltaTime / Time.timeScale) * 2;
+                currentColor.a -= Time.unscaledDeltaTime * 2;
                 m_textTooltip.color = currentColor;
                 yield return null;
             }

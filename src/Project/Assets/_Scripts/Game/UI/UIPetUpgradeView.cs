@@ -184,7 +184,7 @@ public class UIPetUpgradeView : MonoBehaviour
 
 		while (delay > 0f)
 		{
-			delay -= Time.deltaTime / Time.timeScale;
+			delay -= Time.unscaledDeltaTime;
 			yield return null;
 		}
 

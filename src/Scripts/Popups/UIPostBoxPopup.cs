@@ -184,7 +184,7 @@ public class UIPostBoxPopup : UIPopupBase
         {
             PassiveData passiveData = LogicDataManager.Instance.PassiveDataStorage.PassiveDataDict[targetData.option];
             List<Passive> inventoryPassive = UserManager.Instance.userPlayer.userPassive.GetPassives(PassiveOwnerType.kReward);
-            bool isGameSpeedBuff = passiveData.target_type == 901;
+            bool isGameSpeedBuff = passiveData.target_type == (int)PassiveTargetType.kGameSpeed_Fix;
             Passive findPassive = inventoryPassive.Find(x => (isGameSpeedBuff && x.targetType == PassiveTargetType.kGameSpeed_Fix) || x.id == targetData.option);
             if (findPassive != null)
             {

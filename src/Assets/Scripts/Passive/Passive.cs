@@ -175,7 +175,7 @@ public class Passive {
         double currentLevel = level - 1;
         conditionChecker.SetRequireConditionCount(data.condition, data.condition_add, level);
         time = data.time + data.time_add * currentLevel;
-        if (data.option_type == 21) {
+        if (data.option_type == (int)PassiveOptionType.kAddRateMultyValue) {
             double rate = data.option_add * 0.01;
             option = data.option * Math.Pow(rate, level - 1);
         } else {

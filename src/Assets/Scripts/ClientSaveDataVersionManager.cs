@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 
@@ -69,28 +68,7 @@ public class ClientSaveDataVersionManager
 {
     public const int CurrentVersion = 5;
 
-    static BinaryFormatter bf = new BinaryFormatter { Binder = new ClientDataBinder() };
-
-    private sealed class ClientDataBinder : SerializationBinder
-    {
-        public override Type BindToType(string assemblyName, string typeName)
-        {
-            Type type = Type.GetType(typeName + ", " + assemblyName);
-            if (type != null && isClientDataType(type))
-                return type;
-
-            throw new SerializationException("Unexpected type: " + typeName);
-        }
-
-        private static bool isClientDataType(Type type)
-        {
-            if (type.IsArray)
-                return isClientDataType(type.GetElementType());
-            if (type.IsGenericType)
-                return type.Namespace == "System.Collections.Generic" && Array.TrueForAll(type.GetGenericArguments(), isClientDataType);
-            return type.Assembly == typeof(ClientData).Assembly || type.IsPrimitive || type == typeof(string) || type == typeof(DateTime);
-        }
-    }
+    static BinaryFormatter bf = PlayerPrefsSerializer.CreateFormatter(typeof(ClientDataPacket), typeof(ClientData), typeof(ClientData1), typeof(ClientData2), typeof(ClientData3), typeof(ClientData4));
 
     private static Func<string, ClientData>[] m_dataVersionconverter =
     {

@@ -74,12 +74,21 @@ public static class PlayerPrefsSerializer
         BinaryFormatter formatter;
         if (!m_formatters.TryGetValue(rootType, out formatter))
         {
-            HashSet<Type> allowedTypes = new HashSet<Type>();
-            collectAllowedTypes(rootType, allowedTypes);
-            formatter = new BinaryFormatter { Binder = new AllowedTypesBinder(new List<Type>(allowedTypes).ToArray()) };
+            formatter = CreateFormatter(rootType);
             m_formatters.Add(rootType, formatter);
         }
         return formatter;
+    }
+
+    // 주어진 타입들에서 닿는 타입만 읽는 formatter.
+    public static BinaryFormatter CreateFormatter(params Type[] rootTypes)
+    {
+        HashSet<Type> allowedTypes = new HashSet<Type>();
+        foreach (Type rootType in rootTypes)
+        {
+            collectAllowedTypes(rootType, allowedTypes);
+        }
+        return new BinaryFormatter { Binder = new AllowedTypesBinder(new List<Type>(allowedTypes).ToArray()) };
     }
 
     // 저장된 타입에서 필드로 닿는 타입들. 컬렉션은 타입 인자와 직렬화될 때 함께 쓰이는 타입(KeyValuePair, 비교자)까지.
